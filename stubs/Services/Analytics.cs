@@ -1,0 +1,10 @@
+// Stand-in namespaces for two analytics SDKs that InfiniteSpaceMenu imports but never calls.
+namespace API
+{
+	internal static class Placeholder { }
+}
+
+namespace GamesAnalyticsSDK.Net
+{
+	internal static class Placeholder { }
+}
