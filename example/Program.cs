@@ -113,7 +113,7 @@ public static class Commands
 
 	static Type FindType(string name)
 	{
-		return AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name == "Game" || a.GetName().Name == "Stubs")
+		return new[] { typeof(GameProgress).Assembly, typeof(Host).Assembly }
 			.Select(a => a.GetType(name)).FirstOrDefault(t => t != null) ?? throw new ArgumentException("no type " + name);
 	}
 
@@ -151,6 +151,7 @@ public static class Commands
 
 	static object Convert(string s, Type t)
 	{
+		if (s == "null" && !t.IsValueType) return null;
 		if (t == typeof(string)) return s;
 		if (t.IsEnum) return Enum.Parse(t, s, true);
 		if (t == typeof(Vector2)) { var p = s.Split(','); return new Vector2(F(p[0]), F(p[1])); }

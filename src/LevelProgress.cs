@@ -42,6 +42,7 @@ public class LevelProgress : IXmlSerializable, ICloneable
 	
 	public void ReadXml( XmlReader reader )
 	{
+		int depth = reader.Depth;
 		string key = reader.GetAttribute("name");
 		// if the levels progress file has a representation of a level
 		// that is not currently defined in the game, simply skip over it.
@@ -61,6 +62,10 @@ public class LevelProgress : IXmlSerializable, ICloneable
 		else {
 			reader.Read();
 		}
+		// The detail's ReadXml leaves its element unread, so the rest of this element is passed
+		// over here and the reader ends after it, where the next LevelProgress begins.
+		while( reader.Depth > depth ) reader.Read();
+		if( reader.NodeType == XmlNodeType.EndElement ) reader.Read();
 	}
 
 	private void buildDetail()

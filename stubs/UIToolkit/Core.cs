@@ -126,8 +126,9 @@ public class UI : MonoBehaviour
 			foreach (var o in kit.elements.ToList()) {
 				if (!o.visible) continue;
 				var f = o.screenFrame;
-				string what = o is UITextInstance ? "text \"" + ((UITextInstance)o).text.Replace("\n", "\\n") + "\"" : (o is UIButton ? "button " : "sprite ") + ((UISprite)o).imageName;
-				lines.Add(string.Format("{0} at ({1:F0}, {2:F0}) size {3:F0}x{4:F0}{5}", what, f.x, f.y, f.width, f.height,
+				string image = o is UISprite && ((UISprite)o).imageName != "" ? ((UISprite)o).imageName : "(no image)";
+				string what = o is UITextInstance ? "text \"" + ((UITextInstance)o).text.Replace("\n", "\\n") + "\"" : (o is UIButton ? "button " : "sprite ") + image;
+				lines.Add(string.Format("{0} at ({1:F0}, {2:F0}) size {3:F0}x{4:F0}{5}", what, f.x + 0f, f.y + 0f, f.width, f.height,
 					o.color.a < 1f ? string.Format(" alpha {0:F2}", o.color.a) : ""));
 			}
 		}

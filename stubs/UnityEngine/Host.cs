@@ -37,7 +37,7 @@ namespace UnityEngine
 			Time.Reset(); Input.acceleration = Vector3.zero;
 			Application.loadedLevelName = ""; Application.platform = RuntimePlatform.Android;
 			PlayerPrefs.DeleteAll();
-			Screen.width = 960; Screen.height = 640; Screen.dpi = 160;
+			Screen.Reset();
 			Random.InitState(1);
 		}
 

@@ -64,13 +64,14 @@ namespace UnityEngine
 		public static float dpi = 160;
 		public static bool autorotateToPortrait, autorotateToPortraitUpsideDown, autorotateToLandscapeLeft = true, autorotateToLandscapeRight = true;
 		static ScreenOrientation current = ScreenOrientation.LandscapeLeft;
-		/// <summary>Turning between portrait and landscape swaps width and height.</summary>
+		internal static void Reset() { width = 960; height = 640; dpi = 160; current = ScreenOrientation.LandscapeLeft; }
+		/// <summary>Turning between portrait and landscape swaps width and height; AutoRotation keeps the side held now.</summary>
 		public static ScreenOrientation orientation
 		{
 			get { return current; }
 			set
 			{
-				if (value == ScreenOrientation.AutoRotation) { current = value; return; }
+				if (value == ScreenOrientation.AutoRotation) return;
 				bool portrait = value == ScreenOrientation.Portrait || value == ScreenOrientation.PortraitUpsideDown;
 				if (portrait != (height > width)) { int w = width; width = height; height = w; }
 				current = value;
@@ -91,7 +92,13 @@ namespace UnityEngine
 		/// <summary>The build output's copy of the data unless the host sets another folder.</summary>
 		public static string streamingAssetsPath = Path.Combine(output, "StreamingAssets") + "/";
 		public static string resourcesPath = Path.Combine(output, "Resources");
-		public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "game-persistent");
+		static string persistent = Path.Combine(Path.GetTempPath(), "game-persistent");
+		/// <summary>A writable folder that always exists.</summary>
+		public static string persistentDataPath
+		{
+			get { Directory.CreateDirectory(persistent); return persistent; }
+			set { persistent = value; }
+		}
 		public static string loadedLevelName = "";
 		public static RuntimePlatform platform = RuntimePlatform.Android;
 		public static int targetFrameRate = -1;

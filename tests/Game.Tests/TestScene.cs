@@ -1,17 +1,18 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// A fresh engine for each test: the host reset, the example's scene builders registered, and
-/// progress kept in a folder of the test's own.
+/// A fresh engine for each test: the host reset, the example's scene builders registered, and a
+/// fresh progress saved in a folder of the test run's own.
 /// </summary>
 public abstract class TestScene : IDisposable
 {
-	protected readonly string dataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+	static readonly string dataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
 	protected TestScene()
 	{
@@ -19,16 +20,40 @@ public abstract class TestScene : IDisposable
 		Directory.CreateDirectory(dataFolder);
 		Application.persistentDataPath = dataFolder;
 		Host.SceneBuilder = Scenes.Build;
+		Debug.Lines.Clear();
+		FreshProgress();
 	}
 
 	public virtual void Dispose()
 	{
 		Host.Reset();
-		try { Directory.Delete(dataFolder, true); } catch (IOException) { }
+	}
+
+	/// <summary>Deletes the saved progress and starts the game's progress afresh, as a first run would.</summary>
+	protected static void FreshProgress()
+	{
+		if (File.Exists(GameProgress.LocalPath)) File.Delete(GameProgress.LocalPath);
+		ReloadProgressFromFile();
+	}
+
+	/// <summary>Drops the in-memory snapshot so that Revert reads progress.xml, as a new run of the game does.</summary>
+	protected static void ReloadProgressFromFile()
+	{
+		typeof(GameProgress).GetField("snapshot", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		GameProgress.Revert();
 	}
 
 	protected static Touch Finger(float x, float y, TouchPhase phase, int id = 0)
 	{
 		return new Touch { fingerId = id, position = new Vector2(x, y), phase = phase };
+	}
+
+	/// <summary>A UI with one toolkit, as the scenes have.</summary>
+	protected static UIToolkit MakeUI()
+	{
+		var ui = new GameObject("UI").AddComponent<UI>();
+		var kit = new GameObject("UIToolkit").AddComponent<UIToolkit>();
+		kit.transform.parent = ui.transform;
+		return kit;
 	}
 }
