@@ -63,7 +63,7 @@ public static class Commands
 	}
 
 	/// <summary>One finger down at (x1, y1), moved to (x2, y2) over three frames, held, lifted; pixels from the bottom-left.</summary>
-	public static void Swipe(float x1, float y1, float x2, float y2, int hold)
+	public static void Swipe(float x1, float y1, float x2, float y2, int hold = 0)
 	{
 		Vector2 a = new Vector2(x1, y1), b = new Vector2(x2, y2), last = a;
 		Host.SetTouches(T(a, Vector2.zero, TouchPhase.Began)); Host.Step(1, FrameTime);

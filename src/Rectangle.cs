@@ -37,11 +37,16 @@ public class Rectangle {
 	}
 
 	/// <summary>
+	/// Edges closer than this count as touching, so rounding in positions does not read as overlap.
+	/// </summary>
+	public const float Touching = 0.0001f;
+
+	/// <summary>
 	/// Strict: boxes that only touch along an edge do not overlap, so a box resting on a floor can
 	/// still move sideways.
 	/// </summary>
 	public bool Overlaps(Rectangle other) {
-		return Left < other.Right && Right > other.Left && Bottom < other.Top && Top > other.Bottom;
+		return Left < other.Right - Touching && Right > other.Left + Touching && Bottom < other.Top - Touching && Top > other.Bottom + Touching;
 	}
 
 	public override string ToString() {

@@ -241,6 +241,7 @@ namespace UnityEngine
 				for (int j = i + 1; j < colliders.Count; j++) {
 					Collider a = colliders[i], b = colliders[j];
 					if (a.gameObject == b.gameObject || (a.attachedRigidbody == null && b.attachedRigidbody == null)) continue;
+					if (Physics.GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
 					if (!a.Touches(b)) continue;
 					var pair = contacts.Contains((b, a)) ? (b, a) : (a, b);
 					now.Add(pair);

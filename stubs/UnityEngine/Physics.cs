@@ -78,6 +78,20 @@ namespace UnityEngine
 
 	public static class Physics
 	{
+		static readonly HashSet<(int, int)> ignored = new HashSet<(int, int)>();
+
+		/// <summary>The layer collision matrix: pairs of layers whose colliders send each other no triggers.</summary>
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			var key = (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
+			if (ignore) ignored.Add(key); else ignored.Remove(key);
+		}
+
+		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
+		{
+			return ignored.Contains((Math.Min(layer1, layer2), Math.Max(layer1, layer2)));
+		}
+
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask)
 		{
 			RaycastHit hit;
@@ -134,7 +148,7 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, int> layers = new Dictionary<string, int> {
 			{ "Default", 0 }, { "TransparentFX", 1 }, { "Ignore Raycast", 2 }, { "Water", 4 }, { "UI", 5 },
-			{ "Platform", 8 }, { "Darkness", 14 },
+			{ "Platform", 8 }, { "PlatformDetector", 9 }, { "Darkness", 14 },
 		};
 		public int value;
 		public static int NameToLayer(string name) { int l; return layers.TryGetValue(name, out l) ? l : -1; }
