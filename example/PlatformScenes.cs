@@ -45,6 +45,7 @@ public static partial class Scenes
 		PlayerEffect<TrailParticle>("Trail");
 		PlayerEffect<BigPoofParticle>("BigPoof");
 		Walker(45f, 1f);
+		Enemies();
 	}
 
 	/// <summary>A player effect as its prefab has it: a sprite child for the sprite effects, a particle system for the others.</summary>
@@ -94,7 +95,7 @@ public static partial class Scenes
 
 	public static void PlatformCourse()
 	{
-		Platform("Ground", -5, -1, 85, 1);
+		Platform("Ground", -5, -1, 135, 1);
 		Platform("Ledge", 4, 0, 3, 0.3f);
 		Platform("ClimbWall", 10, 0, 1, 3, "ClimbablePlatform");
 		Platform("Wall", 16, 0, 1, 1.2f);

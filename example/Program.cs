@@ -113,7 +113,7 @@ public static class Commands
 
 	static Type FindType(string name)
 	{
-		return new[] { typeof(GameProgress).Assembly, typeof(Host).Assembly }
+		return new[] { typeof(GameProgress).Assembly, typeof(Host).Assembly, typeof(Commands).Assembly }
 			.Select(a => a.GetType(name)).FirstOrDefault(t => t != null) ?? throw new ArgumentException("no type " + name);
 	}
 

@@ -92,6 +92,7 @@ namespace UnityEngine
 			foreach (var a in due) a();
 			StartPending();
 			Triggers();
+			ParticleCollisions();
 			foreach (var b in Live()) if (b.started && b.enabled) b.invoke("Update");
 			foreach (var a in Objects.ToList()) if (a.activeInHierarchy) a.GetComponent<Animation>()?.Tick();
 			RunCoroutines();
@@ -254,6 +255,20 @@ namespace UnityEngine
 			}
 			contacts.Clear();
 			contacts.UnionWith(now.Where(p => !p.Item1.destroyed && !p.Item2.destroyed));
+		}
+
+		static void ParticleCollisions()
+		{
+			foreach (var ps in Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<ParticleSystem>()).ToList()) {
+				if (!ps.isPlaying || !ps.sendCollisionMessages || ps.destroyed) continue;
+				var area = new Bounds(ps.transform.position, ps.collisionArea);
+				foreach (var c in Objects.Where(g => g.activeInHierarchy && g != ps.gameObject).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled).ToList()) {
+					var b = c.bounds;
+					if (b.min.x >= area.max.x || b.max.x <= area.min.x || b.min.y >= area.max.y || b.max.y <= area.min.y) continue;
+					foreach (var m in ps.gameObject.components.OfType<MonoBehaviour>().ToList())
+						if (!m.destroyed && m.awoken) m.invoke("OnParticleCollision", new object[] { c.gameObject });
+				}
+			}
 		}
 
 		static void Send((Collider, Collider) pair, string message)

@@ -88,6 +88,9 @@ namespace UnityEngine
 	{
 		public float duration = 1f;
 		public bool loop;
+		/// <summary>While playing with this set, every collider inside the area the particles fill gets OnParticleCollision sent to this object's scripts.</summary>
+		public bool sendCollisionMessages;
+		public Vector3 collisionArea = Vector3.one;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
