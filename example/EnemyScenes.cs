@@ -42,7 +42,7 @@ public static partial class Scenes
 		Bush(76f);
 		TrafficCone(82f);
 		SawBlade(88f);
-		DemonCrow(100f, 2f);
+		DemonCrow(24f, 5f);
 		CityBird(104f);
 		Owl(108f);
 		Gopher(114f);
@@ -95,7 +95,7 @@ public static partial class Scenes
 		Box(sprite, 1.2f, 1f);
 		sprite.AddComponent<ManholeSprite>();
 		var attack = Make("Manhole Attack", "Untagged", 0, 0.5f, hole.transform);
-		Box(attack, 1.6f, 2f);
+		Box(attack, 3f, 2f);
 		attack.AddComponent<LandMineAttackDetector>();
 		hole.AddComponent<Manhole>();
 		return hole;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The land mine's proximity trigger: the player coming near wakes the trap's colliders and sets
-/// it shaking; leaving stops the shake and puts the colliders back to sleep.
+/// it shaking; leaving stops the shake.
 /// </summary>
 [RequireComponent(typeof(Rigidbody))]
 public class LandMineShakeDetector : MonoBehaviour {
@@ -22,7 +22,6 @@ public class LandMineShakeDetector : MonoBehaviour {
 	void OnTriggerExit(Collider other) {
 		if(other.CompareTag("Player") && _parent.status != LandMineAIBase.Status.Death) {
 			_parent.EnableShake(false);
-			_parent.ToggleColliders(false);
 		}
 	}
 }

@@ -248,11 +248,11 @@ namespace UnityEngine
 					now.Add(pair);
 				}
 			foreach (var pair in now.ToList()) Send(pair, contacts.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
-			foreach (var pair in contacts.Except(now).ToList()) {
-				var (a, b) = pair;
-				if (a.enabled && b.enabled && !a.destroyed && !b.destroyed && a.gameObject.activeInHierarchy && b.gameObject.activeInHierarchy)
-					Send(pair, "OnTriggerExit");
-			}
+			// Exits are decided for the whole step first, so a collider that an earlier exit
+			// message turns off still reports its own exit.
+			var exits = contacts.Except(now).Where(p => p.Item1.enabled && p.Item2.enabled && !p.Item1.destroyed && !p.Item2.destroyed
+				&& p.Item1.gameObject.activeInHierarchy && p.Item2.gameObject.activeInHierarchy).ToList();
+			foreach (var pair in exits) Send(pair, "OnTriggerExit", false);
 			contacts.Clear();
 			contacts.UnionWith(now.Where(p => !p.Item1.destroyed && !p.Item2.destroyed));
 		}
@@ -271,12 +271,12 @@ namespace UnityEngine
 			}
 		}
 
-		static void Send((Collider, Collider) pair, string message)
+		static void Send((Collider, Collider) pair, string message, bool onlyEnabled = true)
 		{
 			var (a, b) = pair;
-			if (a.destroyed || b.destroyed || !a.enabled || !b.enabled) return;
+			if (a.destroyed || b.destroyed || (onlyEnabled && (!a.enabled || !b.enabled))) return;
 			foreach (var m in a.gameObject.components.OfType<MonoBehaviour>().ToList()) if (!m.destroyed && m.awoken) m.invoke(message, new object[] { b });
-			if (a.destroyed || b.destroyed || !a.enabled || !b.enabled) return;
+			if (a.destroyed || b.destroyed || (onlyEnabled && (!a.enabled || !b.enabled))) return;
 			foreach (var m in b.gameObject.components.OfType<MonoBehaviour>().ToList()) if (!m.destroyed && m.awoken) m.invoke(message, new object[] { a });
 		}
 	}
