@@ -10,6 +10,7 @@ public static partial class Scenes
 	{
 		foreach (var level in LevelManager.instance.Where(l => l.type == LevelType.Platform))
 			builders[level.name] = () => PlatformLevelScene(level.name);
+		RegisterMenus();
 	}
 
 	/// <summary>Abilities each example level grants, so its moves can be tried from the example.</summary>

@@ -42,7 +42,7 @@ public static class Commands
 		switch (w[0]) {
 		case "frames": Host.Step(int.Parse(w[1]), FrameTime); break;
 		case "swipe": Swipe(F(w[1]), F(w[2]), F(w[3]), F(w[4]), w.Length > 5 ? int.Parse(w[5]) : 0); break;
-		case "tap": Tap(string.Join(" ", w.Skip(1))); break;
+		case "tap": int nth; if (w.Length > 2 && int.TryParse(w.Last(), out nth)) Tap(string.Join(" ", w.Skip(1).Take(w.Length - 2)), nth); else Tap(string.Join(" ", w.Skip(1))); break;
 		case "key": Host.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true), w[2] == "down"); Host.Step(1, FrameTime); break;
 		case "tilt": Host.SetTilt(F(w[1])); Host.Step(1, FrameTime); break;
 		case "ui": foreach (var l in UI.Describe()) Console.WriteLine("  " + l); break;
@@ -77,10 +77,10 @@ public static class Commands
 		Host.SetTouches();
 	}
 
-	/// <summary>A touch down and up on the centre of the visible button, sprite or text that shows NAME.</summary>
-	public static void Tap(string name)
+	/// <summary>A touch down and up on the centre of the nth visible button, sprite or text on screen that shows NAME.</summary>
+	public static void Tap(string name, int nth = 1)
 	{
-		var frame = UI.Find(name);
+		var frame = UI.Find(name, nth);
 		if (frame == null) { Console.WriteLine("  nothing visible shows " + name); return; }
 		var f = frame.Value;
 		var at = new Vector2(f.x + f.width / 2f, Screen.height - (f.y + f.height / 2f));

@@ -107,15 +107,26 @@ public class UI : MonoBehaviour
 		return best;
 	}
 
-	/// <summary>The screen frame of the front visible button, else sprite, else text that shows name.</summary>
-	public static Rect? Find(string name)
+	/// <summary>
+	/// The on-screen part of the nth (from 1, in the order built) visible button, else sprite, else
+	/// text that shows name and lies at least partly on the screen.
+	/// </summary>
+	public static Rect? Find(string name, int nth = 1)
 	{
-		var shown = Toolkits.SelectMany(k => k.elements).Where(o => o.visible).ToList();
-		var hit = shown.OfType<UIButton>().LastOrDefault(b => b.imageName == name)
-			?? shown.OfType<UISprite>().LastOrDefault(s => s.imageName == name)
-			?? (UIObject)shown.OfType<UITextInstance>().LastOrDefault(t => t.text == name);
-		if (hit == null) return null;
-		return hit is UITouchableSprite ? ((UITouchableSprite)hit).touchFrame : hit.screenFrame;
+		var screen = new Rect(0, 0, Screen.width, Screen.height);
+		Func<UIObject, Rect> frame = o => Clip(o is UITouchableSprite ? ((UITouchableSprite)o).touchFrame : o.screenFrame, screen);
+		var shown = Toolkits.SelectMany(k => k.elements).Where(o => o.visible && frame(o).width > 0 && frame(o).height > 0).ToList();
+		var matches = shown.OfType<UIButton>().Where(b => b.imageName == name).Cast<UIObject>().ToList();
+		if (matches.Count == 0) matches = shown.OfType<UISprite>().Where(s => s.imageName == name).Cast<UIObject>().ToList();
+		if (matches.Count == 0) matches = shown.OfType<UITextInstance>().Where(t => t.text == name).Cast<UIObject>().ToList();
+		if (matches.Count < nth) return null;
+		return frame(matches[nth - 1]);
+	}
+
+	static Rect Clip(Rect a, Rect b)
+	{
+		float x0 = Math.Max(a.xMin, b.xMin), y0 = Math.Max(a.yMin, b.yMin), x1 = Math.Min(a.xMax, b.xMax), y1 = Math.Min(a.yMax, b.yMax);
+		return new Rect(x0, y0, Math.Max(0, x1 - x0), Math.Max(0, y1 - y0));
 	}
 
 	/// <summary>One line for each visible sprite, button and text: image or text, top-left and size in pixels.</summary>
@@ -124,7 +135,7 @@ public class UI : MonoBehaviour
 		var lines = new List<string>();
 		foreach (var kit in Toolkits) {
 			foreach (var o in kit.elements.ToList()) {
-				if (!o.visible) continue;
+				if (!o.visible || o is UIAbstractContainer) continue;
 				var f = o.screenFrame;
 				string image = o is UISprite && ((UISprite)o).imageName != "" ? ((UISprite)o).imageName : "(no image)";
 				string what = o is UITextInstance ? "text \"" + ((UITextInstance)o).text.Replace("\n", "\\n") + "\"" : (o is UIButton ? "button " : "sprite ") + image;

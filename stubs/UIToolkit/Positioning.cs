@@ -1,6 +1,7 @@
 // Stand-in for UIToolkit's positioning helpers on IPositionable: pixelsFrom... and
-// positionFrom... (percent of the parent's size, or of the screen's without a parent). Offsets
-// are given y first; the element's anchor point is put at the offset from the named side.
+// positionFrom... (fractions of the parent's size, or of the screen's without a parent). Offsets
+// are given y first; the element's anchor point is put at the offset from the named side, and a
+// second fraction runs from the centre along the other axis.
 using System;
 using UnityEngine;
 
@@ -47,26 +48,24 @@ public static class IPositionableExtensions
 	public static T pixelsFromBottomLeft<T>(this T o, int bottom, int left, UIyAnchor ay, UIxAnchor ax) where T : IPositionable { return Keep(o, () => Place(o, left, ParentSize(o).y - bottom, ax, ay)); }
 	public static T pixelsFromBottomRight<T>(this T o, int bottom, int right) where T : IPositionable { return Keep(o, () => Place(o, ParentSize(o).x - right, ParentSize(o).y - bottom, UIxAnchor.Right, UIyAnchor.Bottom)); }
 
-	// percent ------------------------------------------------------------------------------
+	// percent: a second offset runs from the parent's centre along the other axis -------------
 
 	public static T positionCenter<T>(this T o) where T : IPositionable { return positionFromCenter(o, 0f, 0f); }
-	public static T positionFromTop<T>(this T o, float top) where T : IPositionable { return Keep(o, () => Place(o, ParentSize(o).x / 2f, top * ParentSize(o).y, UIxAnchor.Center, UIyAnchor.Top)); }
-	public static T positionFromTop<T>(this T o, float top, float left) where T : IPositionable { return positionFromTop(o, top, left, UIyAnchor.Top, UIxAnchor.Left); }
-	public static T positionFromTop<T>(this T o, float top, float left, UIyAnchor ay, UIxAnchor ax) where T : IPositionable { return Keep(o, () => Place(o, left * ParentSize(o).x, top * ParentSize(o).y, ax, ay)); }
-	public static T positionFromBottom<T>(this T o, float bottom) where T : IPositionable { return Keep(o, () => Place(o, ParentSize(o).x / 2f, (1f - bottom) * ParentSize(o).y, UIxAnchor.Center, UIyAnchor.Bottom)); }
-	public static T positionFromBottom<T>(this T o, float bottom, float left) where T : IPositionable { return positionFromBottom(o, bottom, left, UIyAnchor.Bottom, UIxAnchor.Left); }
-	public static T positionFromBottom<T>(this T o, float bottom, float left, UIyAnchor ay, UIxAnchor ax) where T : IPositionable { return Keep(o, () => Place(o, left * ParentSize(o).x, (1f - bottom) * ParentSize(o).y, ax, ay)); }
-	public static T positionFromLeft<T>(this T o, float left) where T : IPositionable { return Keep(o, () => Place(o, left * ParentSize(o).x, ParentSize(o).y / 2f, UIxAnchor.Left, UIyAnchor.Center)); }
-	public static T positionFromLeft<T>(this T o, float top, float left) where T : IPositionable { return positionFromLeft(o, top, left, UIyAnchor.Top, UIxAnchor.Left); }
-	public static T positionFromLeft<T>(this T o, float top, float left, UIyAnchor ay, UIxAnchor ax) where T : IPositionable { return Keep(o, () => Place(o, left * ParentSize(o).x, top * ParentSize(o).y, ax, ay)); }
-	public static T positionFromRight<T>(this T o, float right) where T : IPositionable { return Keep(o, () => Place(o, (1f - right) * ParentSize(o).x, ParentSize(o).y / 2f, UIxAnchor.Right, UIyAnchor.Center)); }
-	public static T positionFromRight<T>(this T o, float top, float right) where T : IPositionable { return positionFromRight(o, top, right, UIyAnchor.Top, UIxAnchor.Right); }
-	public static T positionFromRight<T>(this T o, float top, float right, UIyAnchor ay, UIxAnchor ax) where T : IPositionable { return Keep(o, () => Place(o, (1f - right) * ParentSize(o).x, top * ParentSize(o).y, ax, ay)); }
-	public static T positionFromCenter<T>(this T o, float top, float left) where T : IPositionable { return positionFromCenter(o, top, left, UIyAnchor.Center, UIxAnchor.Center); }
-	public static T positionFromCenter<T>(this T o, float top, float left, UIyAnchor ay, UIxAnchor ax) where T : IPositionable { return Keep(o, () => Place(o, (0.5f + left) * ParentSize(o).x, (0.5f + top) * ParentSize(o).y, ax, ay)); }
-	public static T positionFromTopLeft<T>(this T o, float top, float left) where T : IPositionable { return positionFromTop(o, top, left); }
-	public static T positionFromTopRight<T>(this T o, float top, float right) where T : IPositionable { return positionFromRight(o, top, right); }
-	public static T positionFromBottomLeft<T>(this T o, float bottom, float left) where T : IPositionable { return positionFromBottom(o, bottom, left); }
+	public static T positionFromTop<T>(this T o, float top) where T : IPositionable { return positionFromTop(o, top, 0f); }
+	public static T positionFromTop<T>(this T o, float top, float x) where T : IPositionable { return positionFromTop(o, top, x, UIyAnchor.Top, UIxAnchor.Center); }
+	public static T positionFromTop<T>(this T o, float top, float x, UIyAnchor ay, UIxAnchor ax) where T : IPositionable { return Keep(o, () => Place(o, (0.5f + x) * ParentSize(o).x, top * ParentSize(o).y, ax, ay)); }
+	public static T positionFromBottom<T>(this T o, float bottom) where T : IPositionable { return positionFromBottom(o, bottom, 0f); }
+	public static T positionFromBottom<T>(this T o, float bottom, float x) where T : IPositionable { return positionFromBottom(o, bottom, x, UIyAnchor.Bottom, UIxAnchor.Center); }
+	public static T positionFromBottom<T>(this T o, float bottom, float x, UIyAnchor ay, UIxAnchor ax) where T : IPositionable { return Keep(o, () => Place(o, (0.5f + x) * ParentSize(o).x, (1f - bottom) * ParentSize(o).y, ax, ay)); }
+	public static T positionFromLeft<T>(this T o, float left) where T : IPositionable { return positionFromLeft(o, 0f, left); }
+	public static T positionFromLeft<T>(this T o, float y, float left) where T : IPositionable { return positionFromLeft(o, y, left, UIyAnchor.Center, UIxAnchor.Left); }
+	public static T positionFromLeft<T>(this T o, float y, float left, UIyAnchor ay, UIxAnchor ax) where T : IPositionable { return Keep(o, () => Place(o, left * ParentSize(o).x, (0.5f + y) * ParentSize(o).y, ax, ay)); }
+	public static T positionFromRight<T>(this T o, float right) where T : IPositionable { return positionFromRight(o, 0f, right); }
+	public static T positionFromRight<T>(this T o, float y, float right) where T : IPositionable { return positionFromRight(o, y, right, UIyAnchor.Center, UIxAnchor.Right); }
+	public static T positionFromRight<T>(this T o, float y, float right, UIyAnchor ay, UIxAnchor ax) where T : IPositionable { return Keep(o, () => Place(o, (1f - right) * ParentSize(o).x, (0.5f + y) * ParentSize(o).y, ax, ay)); }
+	public static T positionFromCenter<T>(this T o, float y, float x) where T : IPositionable { return positionFromCenter(o, y, x, UIyAnchor.Center, UIxAnchor.Center); }
+	public static T positionFromCenter<T>(this T o, float y, float x, UIyAnchor ay, UIxAnchor ax) where T : IPositionable { return Keep(o, () => Place(o, (0.5f + x) * ParentSize(o).x, (0.5f + y) * ParentSize(o).y, ax, ay)); }
+	/// <summary>Offsets from the bottom-right corner, negative inwards.</summary>
 	public static T positionFromBottomRight<T>(this T o, float bottom, float right) where T : IPositionable { return positionFromBottomRight(o, bottom, right, UIyAnchor.Bottom, UIxAnchor.Right); }
-	public static T positionFromBottomRight<T>(this T o, float bottom, float right, UIyAnchor ay, UIxAnchor ax) where T : IPositionable { return Keep(o, () => Place(o, (1f - right) * ParentSize(o).x, (1f - bottom) * ParentSize(o).y, ax, ay)); }
+	public static T positionFromBottomRight<T>(this T o, float bottom, float right, UIyAnchor ay, UIxAnchor ax) where T : IPositionable { return Keep(o, () => Place(o, (1f + right) * ParentSize(o).x, (1f + bottom) * ParentSize(o).y, ax, ay)); }
 }

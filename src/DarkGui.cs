@@ -1,0 +1,26 @@
+/// <summary>
+/// A full-screen dimming backdrop behind a menu's page; ClearSprites removes what was added.
+/// </summary>
+public class DarkGui {
+	readonly UIToolkit manager;
+	readonly System.Collections.Generic.List<UISprite> sprites = new System.Collections.Generic.List<UISprite>();
+
+	public DarkGui(UIToolkit manager) {
+		this.manager = manager;
+	}
+
+	public void AddBackground(int depth, float alpha, string spriteName) {
+		UISprite background = manager.addSprite(spriteName, 0, 0, depth);
+		background.setSize(UnityEngine.Screen.width, UnityEngine.Screen.height);
+		background.positionCenter();
+		UnityEngine.Color c = background.color;
+		c.a = alpha;
+		background.color = c;
+		sprites.Add(background);
+	}
+
+	public void ClearSprites() {
+		foreach(UISprite sprite in sprites) sprite.destroy();
+		sprites.Clear();
+	}
+}
