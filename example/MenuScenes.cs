@@ -30,12 +30,13 @@ public static partial class Scenes
 		Make("Title").AddComponent<TitleTasks>();
 	}
 
+	/// <summary>A menu with its toolkit at the UI's origin and its camera target x units along.</summary>
 	static T Menu<T>(string name, float x) where T : MenuBase
 	{
-		var go = Make(name, "Untagged", x, 0);
+		var go = Make(name);
 		go.AddComponent<UIToolkit>();
 		var menu = go.AddComponent<T>();
-		menu.cameraTarget = Make(name + " Camera Target", "Untagged", 0, 0, go.transform).transform;
+		menu.cameraTarget = Make(name + " Camera Target", "Untagged", x, 0, go.transform).transform;
 		return menu;
 	}
 

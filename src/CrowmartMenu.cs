@@ -99,7 +99,7 @@ public class CrowmartMenu : MenuBase {
 			tabButton.color = tab == currentTab ? Color.white : Color.gray;
 			AttatchAnimations(tabButton, () => { currentTab = tab; Build(); });
 			sprites.Add(tabButton);
-			Text(tab, -0.3f + 0.3f * i, -0.3f);
+			Text(tab, -0.3f + 0.3f * i, -0.3f).parentUIObject = tabButton;
 		}
 
 		int row = 0;
@@ -109,21 +109,22 @@ public class CrowmartMenu : MenuBase {
 			UIButton itemButton = BuildButton(_manager, "shop_item.png", UIxAnchor.Center, UIyAnchor.Center, 0f, y);
 			AttatchAnimations(itemButton, () => Buy(offered));
 			sprites.Add(itemButton);
-			Text(Label(item), 0f, y);
+			Text(Label(item), 0f, y).parentUIObject = itemButton;
 		}
 
 		if(currentTab == "Orb") {
 			UIButton restore = BuildButton(_manager, "restore.png", UIxAnchor.Center, UIyAnchor.Center, 0.35f, 0.4f);
 			AttatchAnimations(restore, PurchaseUtil.RestoreRealMoneyItems);
 			sprites.Add(restore);
-			Text("Restore", 0.35f, 0.4f);
+			Text("Restore", 0.35f, 0.4f).parentUIObject = restore;
 		}
 	}
 
-	void Text(string text, float x, float y) {
+	UITextInstance Text(string text, float x, float y) {
 		UITextInstance label = _font.addTextInstance(text, 0, 0, ScaleFactorToFit * 0.6f, -3, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
 		label.positionFromCenter(y, x);
 		texts.Add(label);
+		return label;
 	}
 
 	void Buy(PurchasableItem item) {

@@ -54,10 +54,12 @@ public class PurchaseTests : TestScene
 		PurchaseUtil.MakePurchase("ExtraHeart", null, true);
 		Host.Step();
 		Commands.Tap("Crowmart");
-		Host.Step();
 		Assert.Equal(typeof(CrowmartMenu), ModeSelect.requestedMode);
 		Assert.Equal("Orb", CrowmartMenu.requestedTab);
 		Assert.Equal(Loading.menuSceneName, Application.loadedLevelName);
+		Host.Step();
+		Assert.Null(ModeSelect.requestedMode); // the menu scene opened the shop
+		Assert.NotNull(UI.Find("Orbs: 0"));
 	}
 
 	[Fact]

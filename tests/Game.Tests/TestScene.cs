@@ -22,6 +22,10 @@ public abstract class TestScene : IDisposable
 		Host.SceneBuilder = Scenes.Build;
 		Debug.Lines.Clear();
 		FreshProgress();
+		// The level data is loaded once for the run; a level asked for in an earlier test is forgotten.
+		typeof(LevelManager).GetProperty("LastRequestedLevel").GetSetMethod(true).Invoke(LevelManager.instance, new object[] { string.Empty });
+		ModeSelect.requestedMode = null;
+		CrowmartMenu.requestedTab = null;
 	}
 
 	public virtual void Dispose()
