@@ -10,6 +10,10 @@ public static partial class Scenes
 	{
 		foreach (var level in LevelManager.instance.Where(l => l.type == LevelType.Platform))
 			builders[level.name] = () => PlatformLevelScene(level.name);
+		foreach (var level in LevelManager.instance.Where(l => l.type == LevelType.Space))
+			builders[level.name] = SpaceLevelScene;
+		foreach (var level in LevelManager.instance.Where(l => l.type == LevelType.Fall))
+			builders[level.name] = FallLevelScene;
 		RegisterMenus();
 	}
 
@@ -25,19 +29,34 @@ public static partial class Scenes
 
 	public static void PlatformLevelScene(string name)
 	{
+		Screen.orientation = ScreenOrientation.LandscapeLeft;
 		OT.view.worldBounds = new Rect(-10, -10, 100, 30);
 		Make("Abilities").AddComponent<GrantAbilities>().abilities = GrantedIn(name);
-		Make("Level", "Level").AddComponent<PlatformLevel>();
 		UIRoot();
+		var level = Make("Level", "Level");
+		level.AddComponent<PlatformLevel>();
+		Sounds<GenericSoundScript>(level, "Click", "BabyPoint", "OrbPoint", "HeartPoint");
+		level.AddComponent<PlatformMenu>();
 
 		var camera = Make("Main Camera", "MainCamera", 2, 1);
 		camera.transform.position = new Vector3(2, 1, -10);
 		camera.AddComponent<Camera>();
 		camera.AddComponent<CamGeneralSettings>();
-
-		var music = Make("MusicHandler");
-		music.AddComponent<AudioSource>().clip = new AudioClip("Level Music");
-		music.AddComponent<MusicHandler>();
+		camera.AddComponent<VignettingMediator>();
+		var vignette = Make("Vignette");
+		vignette.AddComponent<Animation>().SetCurve("intensity", 0f, 0.2f, 1f, 0.6f, 2f, 0.2f);
+		vignette.AddComponent<VignetteAnimator>();
+		Music();
+		if (name == "2-2") {
+			var intro = Make("Intro Trigger", "Untagged", 3f, 1f);
+			intro.AddComponent<BoxCollider>().size = new Vector3(0.5f, 4f, 1f);
+			intro.AddComponent<IntroScene>();
+		}
+		if (name == "1-3") {
+			var pedestal = Make("Pedestal");
+			pedestal.AddComponent<UIToolkit>();
+			pedestal.AddComponent<PedestalSlideshow>().currentSlides = PedestalSlideshow.SetSlides.DarkForest;
+		}
 
 		PlatformCourse();
 		Player(0f, 0.5f);
@@ -73,6 +92,47 @@ public static partial class Scenes
 		detector.AddComponent<BoxCollider>().size = new Vector3(1.4f, 1.4f, 1f);
 		detector.AddComponent<PlatformDetectorHelper>();
 		return walker;
+	}
+
+	static void Music()
+	{
+		var music = Make("MusicHandler");
+		music.AddComponent<AudioSource>().clip = new AudioClip("Level Music");
+		music.AddComponent<MusicHandler>();
+	}
+
+	/// <summary>A space level: the ship steered by tilt, the space HUD on the "Level" object.</summary>
+	public static void SpaceLevelScene()
+	{
+		// Space levels are played upright; the art the HUD measures itself by has its own sizes.
+		Screen.orientation = ScreenOrientation.Portrait;
+		UIToolkit.imageSizes["spaceHUD_Container.png"] = new Vector2(640, 184);
+		UIToolkit.imageSizes["raceHUD_back.png"] = new Vector2(40, 600);
+		UIToolkit.imageSizes["raceHUD_ship.png"] = new Vector2(40, 64);
+		UIToolkit.imageSizes["spaceWin_Back.png"] = UIToolkit.imageSizes["spaceLose_Back.png"] = new Vector2(480, 360);
+		UIRoot();
+		Camera2D(0, 0);
+		Music();
+		var level = Make("Level", "Level");
+		level.AddComponent<Level>();
+		Sounds<GenericSoundScript>(level, "Click", "First Star", "Second Star", "Third Star");
+		level.AddComponent<SpaceHUD>();
+		var ship = Make("Player", "Player", 0, -3);
+		ship.AddComponent<SpaceshipControls>();
+	}
+
+	/// <summary>A falling level: the falling player and the falling HUD on the "Level" object.</summary>
+	public static void FallLevelScene()
+	{
+		Screen.orientation = ScreenOrientation.LandscapeLeft;
+		UIRoot();
+		Camera2D(0, 0);
+		Music();
+		var level = Make("Level", "Level");
+		level.AddComponent<Level>();
+		Sounds<GenericSoundScript>(level, "Click", "First Star", "Second Star", "Third Star");
+		level.AddComponent<FallingGUI>();
+		Make("Player", "Player", 0, 0).AddComponent<FallPlayer>();
 	}
 
 	/// <summary>The UI object with one toolkit under it.</summary>

@@ -114,7 +114,7 @@ public static class Commands
 	static Type FindType(string name)
 	{
 		return new[] { typeof(GameProgress).Assembly, typeof(Host).Assembly, typeof(Commands).Assembly }
-			.Select(a => a.GetType(name)).FirstOrDefault(t => t != null) ?? throw new ArgumentException("no type " + name);
+			.SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.FullName == name || t.Name == name) ?? throw new ArgumentException("no type " + name);
 	}
 
 	/// <summary>A public static member of TYPE, or a public member of its first active component: a method is called, a property or field set (or read without a value).</summary>

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The level driver on the object tagged "Level": winning records the level as completed, losing
-/// counts a death; both save.
+/// The level driver on the object tagged "Level", beside the level's HUD: winning records the
+/// level as completed, losing counts a death; both save and show the HUD's end screen, once.
 /// </summary>
 public class Level : MonoBehaviour {
 	public bool Finished { get; private set; }
@@ -11,10 +11,13 @@ public class Level : MonoBehaviour {
 	/// skipped is true when the level is passed without being played through.
 	/// </summary>
 	public void Win(bool skipped) {
+		if(Finished) return;
 		Finished = true;
 		GameProgress.instance[Application.loadedLevelName].completed = true;
 		GameProgress.instance.Save();
 		Debug.Log("[level] won " + Application.loadedLevelName);
+		PauseMenu hud = GetComponent<PauseMenu>();
+		if(hud != null) hud.Win();
 	}
 
 	public void Lose() {
@@ -23,5 +26,7 @@ public class Level : MonoBehaviour {
 		GameProgress.instance.deathCount++;
 		GameProgress.instance.Save();
 		Debug.Log("[level] lost " + Application.loadedLevelName);
+		PauseMenu hud = GetComponent<PauseMenu>();
+		if(hud != null) hud.Lose();
 	}
 }

@@ -308,8 +308,8 @@ public class UISprite : UIObject
 		this.depth = depth;
 		gameObjectOriginInCenter = originInCenter;
 		attachTo(manager);
-		var o = originOffset;
-		localPosition = new Vector3(x + o.x, -(y + o.y), depth);
+		// x and y place the origin: the top-left corner, or the centre when the origin is there.
+		localPosition = new Vector3(x, -y, depth);
 	}
 
 	/// <summary>A sprite of the given frame, added to a toolkit with addSprite.</summary>

@@ -56,7 +56,8 @@ public static class IPositionableExtensions
 	public static T positionFromTop<T>(this T o, float top, float x, UIyAnchor ay, UIxAnchor ax) where T : IPositionable { return Keep(o, () => Place(o, (0.5f + x) * ParentSize(o).x, top * ParentSize(o).y, ax, ay)); }
 	public static T positionFromBottom<T>(this T o, float bottom) where T : IPositionable { return positionFromBottom(o, bottom, 0f); }
 	public static T positionFromBottom<T>(this T o, float bottom, float x) where T : IPositionable { return positionFromBottom(o, bottom, x, UIyAnchor.Bottom, UIxAnchor.Center); }
-	public static T positionFromBottom<T>(this T o, float bottom, float x, UIyAnchor ay, UIxAnchor ax) where T : IPositionable { return Keep(o, () => Place(o, (0.5f + x) * ParentSize(o).x, (1f - bottom) * ParentSize(o).y, ax, ay)); }
+	/// <summary>The fraction runs down the screen from the bottom edge: negative is inwards.</summary>
+	public static T positionFromBottom<T>(this T o, float bottom, float x, UIyAnchor ay, UIxAnchor ax) where T : IPositionable { return Keep(o, () => Place(o, (0.5f + x) * ParentSize(o).x, (1f + bottom) * ParentSize(o).y, ax, ay)); }
 	public static T positionFromLeft<T>(this T o, float left) where T : IPositionable { return positionFromLeft(o, 0f, left); }
 	public static T positionFromLeft<T>(this T o, float y, float left) where T : IPositionable { return positionFromLeft(o, y, left, UIyAnchor.Center, UIxAnchor.Left); }
 	public static T positionFromLeft<T>(this T o, float y, float left, UIyAnchor ay, UIxAnchor ax) where T : IPositionable { return Keep(o, () => Place(o, left * ParentSize(o).x, (0.5f + y) * ParentSize(o).y, ax, ay)); }
