@@ -110,29 +110,27 @@ public static partial class Scenes
 		UIToolkit.imageSizes["raceHUD_back.png"] = new Vector2(40, 600);
 		UIToolkit.imageSizes["raceHUD_ship.png"] = new Vector2(40, 64);
 		UIToolkit.imageSizes["spaceWin_Back.png"] = UIToolkit.imageSizes["spaceLose_Back.png"] = new Vector2(480, 360);
-		UIRoot();
-		Camera2D(0, 0);
-		Music();
-		var level = Make("Level", "Level");
-		level.AddComponent<Level>();
-		Sounds<GenericSoundScript>(level, "Click", "First Star", "Second Star", "Third Star");
-		level.AddComponent<SpaceHUD>();
-		var ship = Make("Player", "Player", 0, -3);
-		ship.AddComponent<SpaceshipControls>();
+		LevelWithHud<SpaceHUD>(0, -3).AddComponent<SpaceshipControls>();
 	}
 
 	/// <summary>A falling level: the falling player and the falling HUD on the "Level" object.</summary>
 	public static void FallLevelScene()
 	{
 		Screen.orientation = ScreenOrientation.LandscapeLeft;
+		LevelWithHud<FallingGUI>(0, 0).AddComponent<FallPlayer>();
+	}
+
+	/// <summary>The UI, camera and music, the "Level" object with Level and the HUD, and the Player object it returns.</summary>
+	static GameObject LevelWithHud<T>(float x, float y) where T : PauseMenu
+	{
 		UIRoot();
 		Camera2D(0, 0);
 		Music();
 		var level = Make("Level", "Level");
 		level.AddComponent<Level>();
 		Sounds<GenericSoundScript>(level, "Click", "First Star", "Second Star", "Third Star");
-		level.AddComponent<FallingGUI>();
-		Make("Player", "Player", 0, 0).AddComponent<FallPlayer>();
+		level.AddComponent<T>();
+		return Make("Player", "Player", x, y);
 	}
 
 	/// <summary>The UI object with one toolkit under it.</summary>

@@ -8,6 +8,16 @@ public class Level : MonoBehaviour {
 	public bool Finished { get; private set; }
 
 	/// <summary>
+	/// The level on the object tagged "Level", or null.
+	/// </summary>
+	public static Level Current {
+		get {
+			GameObject level = GameObject.FindWithTag("Level");
+			return level == null ? null : level.GetComponent<Level>();
+		}
+	}
+
+	/// <summary>
 	/// skipped is true when the level is passed without being played through.
 	/// </summary>
 	public void Win(bool skipped) {

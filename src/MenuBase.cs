@@ -60,8 +60,14 @@ public abstract class MenuBase : MonoBehaviour {
 		if(_menuSound == null) _menuSound = (GenericSoundScript)FindObjectOfType(typeof(GenericSoundScript));
 	}
 
+	static int menuChangeFrame = -1;
+
+	/// <summary>
+	/// The back key goes back, but not in the frame a menu was changed, so the menu it returns to
+	/// does not go back as well.
+	/// </summary>
 	protected virtual void Update() {
-		if(Input.GetKeyDown(KeyCode.Escape)) GoBack();
+		if(Input.GetKeyDown(KeyCode.Escape) && menuChangeFrame != Time.frameCount) GoBack();
 	}
 
 	public abstract void Load();
@@ -73,6 +79,7 @@ public abstract class MenuBase : MonoBehaviour {
 	/// </summary>
 	protected void GoToMenu(MenuBase target) {
 		state = ShowState.Hidden;
+		menuChangeFrame = Time.frameCount;
 		target.Load();
 	}
 

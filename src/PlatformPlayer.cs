@@ -558,7 +558,6 @@ public class PlatformPlayer : PlayerMovement, ICollidable {
 		Status = PlayerStatus.Dead;
 		velocity = Vector2.zero;
 		Debug.Log("[player] died");
-		GameObject level = GameObject.FindWithTag("Level");
-		if(level != null && level.GetComponent<Level>() != null) level.GetComponent<Level>().Lose();
+		if(Level.Current != null) Level.Current.Lose();
 	}
 }

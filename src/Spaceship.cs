@@ -41,9 +41,6 @@ public class Spaceship : MonoBehaviour {
 		if(Health <= 0) return;
 		Health--;
 		if(HealthChanged != null) HealthChanged(-1);
-		if(Health == 0) {
-			GameObject level = GameObject.FindWithTag("Level");
-			if(level != null) level.GetComponent<Level>().Lose();
-		}
+		if(Health == 0 && Level.Current != null) Level.Current.Lose();
 	}
 }

@@ -33,7 +33,7 @@ namespace UnityEngine
 			foreach (var go in Objects.ToList()) if (go.transform.parent == null) DestroyNow(go);
 			Objects.Clear(); coroutines.Clear(); wakeAt.Clear(); doomed.Clear(); contacts.Clear();
 			touches.Clear(); held.Clear(); lastHeld.Clear(); down.Clear(); up.Clear();
-			pendingScene = null; deferred = null; later.Clear();
+			pendingScene = null; deferred = null; later.Clear(); Application.quitRequested = false;
 			Time.Reset(); Input.acceleration = Vector3.zero;
 			Application.loadedLevelName = ""; Application.platform = RuntimePlatform.Android;
 			PlayerPrefs.DeleteAll();

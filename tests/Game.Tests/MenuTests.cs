@@ -91,6 +91,10 @@ public class MenuTests : TestScene
 		Host.Step(2);
 		Assert.True(Shows("mode_story.png"));
 		Assert.False(Shows("The City"));
+		Commands.Tap("mode_story.png");
+		Commands.Run("key Escape down"); // the back key goes back one menu, not two
+		Assert.True(Shows("mode_story.png"));
+		Assert.False(Application.quitRequested);
 	}
 
 	[Fact]
