@@ -62,12 +62,12 @@ public class PlatformerTests : TestScene
 	}
 
 	[Fact]
-	public void SwipesInTheBottomStripAreIgnored()
+	public void SwipesOutsideTheDetectorsFrameAreIgnored()
 	{
 		Load("1-1");
 		int count = 0;
 		player.GetComponent<PlayerControls>().OnDirection += (s, id, v) => count++;
-		Commands.Swipe(400, 600, 600, 600);
+		Commands.Swipe(400, 600, 600, 600); // the strip the frame leaves out: y 587 and up in touch coordinates
 		Assert.Equal(0, count);
 		Commands.Swipe(400, 100, 600, 100);
 		Assert.Equal(1, count);
