@@ -24,10 +24,17 @@ public class Level : MonoBehaviour {
 		if(Finished) return;
 		Finished = true;
 		GameProgress.instance[Application.loadedLevelName].completed = true;
+		RecordPoints(GameProgress.instance[Application.loadedLevelName].detail);
 		GameProgress.instance.Save();
 		Debug.Log("[level] won " + Application.loadedLevelName);
 		PauseMenu hud = GetComponent<PauseMenu>();
 		if(hud != null) hud.Win();
+	}
+
+	/// <summary>
+	/// Adds the points this run earned to the level's record; a level type keeps its own.
+	/// </summary>
+	protected virtual void RecordPoints(LevelProgressDetail detail) {
 	}
 
 	public void Lose() {

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// A platform level: in Awake every collider on the "Platform" layer becomes a Platform, found by
-/// its object's name, so platform names must be unique.
+/// its object's name, so platform names must be unique. Winning without losing a heart earns the
+/// heart point.
 /// </summary>
 public class PlatformLevel : Level {
 	public int platformLayer;
@@ -16,6 +17,27 @@ public class PlatformLevel : Level {
 				platforms.Add(c.gameObject.name, new Platform(c.gameObject));
 			}
 		}
+	}
+
+	bool heartLost;
+
+	/// <summary>
+	/// Watches the player's hearts for the point a run earns by losing none.
+	/// </summary>
+	protected void Start() {
+		GameObject player = GameObject.FindWithTag("Player");
+		PlatformPlayer platformPlayer = player == null ? null : player.GetComponent<PlatformPlayer>();
+		if(platformPlayer == null) return;
+		platformPlayer.OnHealthChanged += delta => {
+			if(delta >= 0) return;
+			heartLost = true;
+			PlatformMenu hud = GetComponent<PlatformMenu>();
+			if(hud != null) hud.HeartPoint = false;
+		};
+	}
+
+	protected override void RecordPoints(LevelProgressDetail detail) {
+		if(!heartLost) detail.ThirdPoint = true;
 	}
 
 	public IEnumerable<Platform> Platforms {

@@ -130,6 +130,8 @@ public class HudTests : TestScene
 		The<Level>().Win(false);
 		Host.Step(90);
 		Assert.True(GameProgress.instance["1-3"].completed);
+		Assert.True(GameProgress.instance["1-3"].detail.ThirdPoint); // no heart lost
+		Assert.True(Shows("heart_yes_win.png"));
 		Assert.True(Shows("orbs_win.png"));
 		Assert.True(Shows("bab_caged_win.png"));
 		Assert.True(Shows("55"));
@@ -146,6 +148,7 @@ public class HudTests : TestScene
 		Load("1-3");
 		var player = The<PlatformPlayer>();
 		for (int i = 0; i < 3; i++) { player.Injure(DamageElement.Normal); Host.Step(50); }
+		Assert.False(GameProgress.instance["1-3"].detail.ThirdPoint);
 		Host.Step(40);
 		Assert.True(Shows("whoops!") || Shows("assist_heart.png"));
 		Assert.True(Shows("next_level.png"), string.Join("\n", UI.Describe()));

@@ -146,6 +146,21 @@ public class PlatformerTests : TestScene
 	}
 
 	[Fact]
+	public void GlidingSlowsARunningFallUnlessItIsAQuickFall()
+	{
+		GameProgress.instance.Learn(CollectibleAbility.Glide);
+		Load("1-1");
+		Assert.NotNull(player.GetComponent<GlideControl>());
+		Put(50, 8);
+		Right();
+		Host.Step(20);
+		Assert.Equal(-player.Settings.glide.maxFallingSpeed, player.velocity.y, 3);
+		Assert.Equal(player.Settings.glide.maxHorizontalSpeed, player.velocity.x, 3);
+		Down();
+		Assert.Equal(-player.Settings.gravity.maxFallingSpeed, player.velocity.y);
+	}
+
+	[Fact]
 	public void ADownSwipeFallsFastAndASecondDives()
 	{
 		Load("1-1");
