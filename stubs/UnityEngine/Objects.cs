@@ -101,7 +101,7 @@ namespace UnityEngine
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(Type t) { return components.FirstOrDefault(c => !c.destroyed && t.IsInstanceOfType(c)); }
 		public T GetComponentInChildren<T>() { return (T)(object)transform.GetComponentInChildren(typeof(T)); }
-		public T[] GetComponentsInChildren<T>() { return transform.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>() { return transform.CollectInChildren<T>(); }
 
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
@@ -297,7 +297,7 @@ namespace UnityEngine
 			if (!gameObject.activeInHierarchy) return null;
 			return gameObject.GetComponent(t) ?? children.Select(c => c.GetComponentInChildren(t)).FirstOrDefault(c => c != null);
 		}
-		internal T[] GetComponentsInChildren<T>()
+		internal T[] CollectInChildren<T>()
 		{
 			var all = new List<T>();
 			collect(all);
