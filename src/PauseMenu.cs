@@ -60,8 +60,6 @@ public abstract class PauseMenu : MonoBehaviour {
 		}
 	}
 
-	public bool Paused { get; private set; }
-
 	protected abstract bool GameMenuVisibility { set; }
 	protected abstract bool MenuVisibility { set; }
 	protected abstract bool PauseButtonVisibility { set; }
@@ -114,7 +112,6 @@ public abstract class PauseMenu : MonoBehaviour {
 		if(ended) return null;
 		ended = true;
 		Time.timeScale = 1f;
-		Paused = false;
 		MenuVisibility = false;
 		return StartCoroutine(screen);
 	}
@@ -129,14 +126,12 @@ public abstract class PauseMenu : MonoBehaviour {
 
 	public void PauseGame() {
 		if(ended) return;
-		Paused = true;
 		Time.timeScale = 0f;
 		MenuVisibility = true;
 		ShowPauseMenu();
 	}
 
 	public void UnpauseGame() {
-		Paused = false;
 		Time.timeScale = 1f;
 		MenuVisibility = false;
 		HideControls();
