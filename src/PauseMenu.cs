@@ -268,7 +268,7 @@ public abstract class PauseMenu : MonoBehaviour {
 	/// </summary>
 	static void PlaceInParent(UIObject element, UIObject parent, int x, int y) {
 		element.parentUIObject = parent;
-		element.pixelsFromTopRight(Mathf.RoundToInt(y * ScaleFactor), Mathf.RoundToInt(-x * ScaleFactor), UIyAnchor.Center, UIxAnchor.Center);
+		element.pixelsFromTopRight(Mathf.RoundToInt(y * ScaleFactor), Mathf.RoundToInt(x * ScaleFactor), UIyAnchor.Center, UIxAnchor.Center);
 	}
 
 	protected UIButton BuildMenuButton(string spriteName, UIObject parent, int x, int y, UIEdgeOffsets touchOffsets, Action onPress, float scale = 1f) {

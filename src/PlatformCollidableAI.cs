@@ -42,14 +42,15 @@ public class PlatformCollidableAI : MonoBehaviour, ICollidable {
 	}
 
 	/// <summary>
-	/// Fits the box collider to the sprite: the sprite's size, centred on it.
+	/// Fits the box collider to the sprite: the sprite's size (its scale, so its world size is its
+	/// lossy scale), centred on it.
 	/// </summary>
 	public void UpdateColliderToSprite() {
 		OTSprite sprite = GetComponentInChildren<OTSprite>();
 		BoxCollider box = GetComponent<BoxCollider>();
 		Vector3 scale = sprite.transform.lossyScale;
 		Vector3 own = transform.lossyScale;
-		box.size = new Vector3(sprite.size.x * scale.x / own.x, sprite.size.y * scale.y / own.y, box.size.z);
+		box.size = new Vector3(scale.x / own.x, scale.y / own.y, box.size.z);
 		Vector3 offset = transform.InverseTransformPoint(sprite.transform.position);
 		box.center = new Vector3(offset.x, offset.y, box.center.z);
 	}

@@ -48,7 +48,12 @@ public class OTObject : MonoBehaviour
 		set { var p = transform.position; transform.position = new Vector3(p.x, p.y, value); }
 	}
 
-	public Vector2 size = new Vector2(1, 1);
+	/// <summary>The sprite's scale: reading and setting it reads and sets transform.localScale.</summary>
+	public Vector2 size
+	{
+		get { return transform.localScale; }
+		set { transform.localScale = new Vector3(value.x, value.y, transform.localScale.z); }
+	}
 }
 
 public class OTSprite : OTObject

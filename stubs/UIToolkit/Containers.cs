@@ -156,8 +156,10 @@ public class UIScrollableHorizontalLayout : UIAbstractTouchableContainer
 	public UIScrollableHorizontalLayout(UIToolkit manager, int spacing) : base(manager, spacing) { }
 
 	float minScroll { get { return Math.Min(0f, _width - contentWidth); } }
+	/// <summary>Pages are laid out, and stepped, a page width plus the spacing apart.</summary>
+	float pageStep { get { return pageWidth + spacing; } }
 
-	public int getPageNumber() { return pageWidth <= 0f ? 0 : Mathf.RoundToInt(-_scrollPosition / pageWidth); }
+	public int getPageNumber() { return pageWidth <= 0f ? 0 : Mathf.RoundToInt(-_scrollPosition / pageStep); }
 
 	public void scrollTo(int newPosition, bool animated)
 	{
@@ -168,7 +170,7 @@ public class UIScrollableHorizontalLayout : UIAbstractTouchableContainer
 		UI.instance.StartCoroutine(scroll.Run(this, target));
 	}
 
-	public void scrollToPage(int page) { scrollTo(-Mathf.RoundToInt(page * pageWidth), true); }
+	public void scrollToPage(int page) { scrollTo(-Mathf.RoundToInt(page * pageStep), true); }
 
 	/// <summary>After a drag a paged scroller settles on the next page in the drag's direction.</summary>
 	public override void onTouchEnded(Touch touch, Vector2 touchPos, bool touchWasInsideTouchFrame)
@@ -178,7 +180,7 @@ public class UIScrollableHorizontalLayout : UIAbstractTouchableContainer
 		_isDragging = false;
 		if (!dragged) return;
 		if (pagingEnabled && pageWidth > 0f) {
-			int page = Mathf.Clamp(_deltaTouch < 0 ? Mathf.CeilToInt(-_scrollPosition / pageWidth) : Mathf.FloorToInt(-_scrollPosition / pageWidth), 0, int.MaxValue);
+			int page = Mathf.Clamp(_deltaTouch < 0 ? Mathf.CeilToInt(-_scrollPosition / pageStep) : Mathf.FloorToInt(-_scrollPosition / pageStep), 0, int.MaxValue);
 			scrollToPage(page);
 		}
 		else scrollTo(Mathf.RoundToInt(_scrollPosition), false);

@@ -95,8 +95,8 @@ public class HudTests : TestScene
 		hud.OrbCount = 12;
 		hud.BigOrbCount = 2;
 		Host.Step(5);
-		Assert.Contains(UI.Describe(), l => l.StartsWith("text \"12\""));
-		Assert.Contains(UI.Describe(), l => l.StartsWith("text \"2 / 3\""));
+		Assert.True(Shows("12")); // slid up onto the screen
+		Assert.True(Shows("2 / 3"));
 		hud.AttackPillsCount = 2;
 		hud.ShowAttackMeter();
 		Host.Step(3);
