@@ -49,6 +49,7 @@ public abstract class PauseMenu : MonoBehaviour {
 
 	bool pauseButtonVisible = true;
 	bool ended;
+	Coroutine pausing;
 	UISprite letterBoxTop;
 	UISprite letterBoxBottom;
 
@@ -111,6 +112,7 @@ public abstract class PauseMenu : MonoBehaviour {
 	Coroutine End(IEnumerator screen) {
 		if(ended) return null;
 		ended = true;
+		if(pausing != null) StopCoroutine(pausing);
 		Time.timeScale = 1f;
 		MenuVisibility = false;
 		return StartCoroutine(screen);
@@ -124,14 +126,23 @@ public abstract class PauseMenu : MonoBehaviour {
 	// pause, settings and level loading
 	//**********************************************************************************
 
+	/// <summary>
+	/// Shows the pause menu; time stops once its slide, which a HUD may run on game time, has run.
+	/// </summary>
 	public void PauseGame() {
 		if(ended) return;
-		Time.timeScale = 0f;
 		MenuVisibility = true;
 		ShowPauseMenu();
+		pausing = StartCoroutine(StopTimeAfterSlide());
+	}
+
+	IEnumerator StopTimeAfterSlide() {
+		yield return new WaitForSeconds(slideInDuration);
+		Time.timeScale = 0f;
 	}
 
 	public void UnpauseGame() {
+		if(pausing != null) StopCoroutine(pausing);
 		Time.timeScale = 1f;
 		MenuVisibility = false;
 		HideControls();

@@ -9,6 +9,9 @@ using System.Collections.Generic;
 public class PlatformLevel : Level {
 	public int platformLayer;
 	readonly Dictionary<string, Platform> platforms = new Dictionary<string, Platform>();
+	bool heartLost;
+	PlatformPlayer platformPlayer;
+	PlatformMenu hud;
 
 	protected void Awake() {
 		platformLayer = LayerMask.NameToLayer("Platform");
@@ -19,21 +22,26 @@ public class PlatformLevel : Level {
 		}
 	}
 
-	bool heartLost;
-
 	/// <summary>
 	/// Watches the player's hearts for the point a run earns by losing none.
 	/// </summary>
 	protected void Start() {
 		GameObject player = GameObject.FindWithTag("Player");
-		PlatformPlayer platformPlayer = player == null ? null : player.GetComponent<PlatformPlayer>();
+		platformPlayer = player == null ? null : player.GetComponent<PlatformPlayer>();
+		hud = GetComponent<PlatformMenu>();
 		if(platformPlayer == null) return;
 		platformPlayer.OnHealthChanged += delta => {
 			if(delta >= 0) return;
 			heartLost = true;
-			PlatformMenu hud = GetComponent<PlatformMenu>();
 			if(hud != null) hud.HeartPoint = false;
 		};
+	}
+
+	/// <summary>
+	/// The HUD's attack meter shows a pill for each attack chunk in use, counted whole.
+	/// </summary>
+	protected void Update() {
+		if(platformPlayer != null && hud != null) hud.AttackPillsCount = Mathf.CeilToInt(platformPlayer.AttackChunksUsed);
 	}
 
 	protected override void RecordPoints(LevelProgressDetail detail) {

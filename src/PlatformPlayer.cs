@@ -80,13 +80,14 @@ public class PlatformPlayer : PlayerMovement, ICollidable {
 		box = GetComponent<BoxCollider>();
 		controls = GetComponent<PlayerControls>();
 		Handler = new CollisionHandler(this);
-		Health = maxHealth;
+		Health = maxHealth + (GameProgress.instance.IsPurchaseActive("ExtraHeart") ? 1 : 0);
 		Facing = PlayerDirection.Right;
 		Status = PlayerStatus.Falling;
 	}
 
 	/// <summary>
-	/// A temporary heart bought on the lose screen is given for this try, once the HUD listens.
+	/// A temporary heart bought on the lose screen is given for this try, once the HUD listens;
+	/// the shop's Extra Heart, read in Awake, adds a heart to every try.
 	/// </summary>
 	protected IEnumerator Start() {
 		if(!GameProgress.instance.IsPurchaseActive("TempHeart")) yield break;

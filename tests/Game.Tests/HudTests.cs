@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -7,6 +8,14 @@ public class HudTests : TestScene
 {
 	bool Shows(string name) { return UI.Find(name) != null; }
 	int Count(string image) { return UI.Describe().Count(l => l.Contains(" " + image + " ")); }
+
+	/// <summary>Whether an element that shows name (an image, or a text in quotes) lies whole on the screen.</summary>
+	bool Whole(string name)
+	{
+		return UI.Describe().Select(l => Regex.Match(l, " " + Regex.Escape(name) + @" at \((-?\d+), (-?\d+)\) size (\d+)x(\d+)")).Where(m => m.Success)
+			.Select(m => m.Groups.Values.Skip(1).Select(g => int.Parse(g.Value)).ToArray())
+			.Any(f => f[0] >= 0 && f[1] >= 0 && f[0] + f[2] <= Screen.width && f[1] + f[3] <= Screen.height);
+	}
 	T The<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
 	void Load(string level)
@@ -88,6 +97,32 @@ public class HudTests : TestScene
 	}
 
 	[Fact]
+	public void TheShopsExtraHeartStartsTheLevelWithOneMoreHeart()
+	{
+		GameProgress.instance.AddPurchase("ExtraHeart");
+		Load("1-1");
+		Assert.Equal(4, Count("cw_life.png"));
+		The<PlatformPlayer>().Injure(DamageElement.Normal);
+		Assert.Equal(3, Count("cw_life.png"));
+	}
+
+	[Fact]
+	public void AnAttackShowsAPillOnTheMeterUntilItsChunkHasEmptied()
+	{
+		Load("1-2");
+		Assert.False(Shows("attackPill_Full.png"));
+		Commands.Run("key D down");
+		Commands.Run("key D up");
+		Host.Step(2);
+		Assert.True(Shows("attackPill_Full.png"));
+		Assert.DoesNotContain(UI.Describe(), l => l.StartsWith("sprite attackPill_Empty.png") && l.Contains("alpha 0.00"));
+		Host.Step(60); // the chunk empties in two seconds
+		Assert.False(Shows("attackPill_Full.png"));
+		Host.Step(80); // and the meter fades two seconds later
+		Assert.All(UI.Describe().Where(l => l.StartsWith("sprite attackPill_Empty.png")), l => Assert.Contains("alpha 0.00", l));
+	}
+
+	[Fact]
 	public void TheHudHooksShowCountsPointsPopupsAndTips()
 	{
 		Load("1-3");
@@ -95,12 +130,8 @@ public class HudTests : TestScene
 		hud.OrbCount = 12;
 		hud.BigOrbCount = 2;
 		Host.Step(5);
-		Assert.True(Shows("12")); // slid up onto the screen
-		Assert.True(Shows("2 / 3"));
-		hud.AttackPillsCount = 2;
-		hud.ShowAttackMeter();
-		Host.Step(3);
-		Assert.Equal(3, Count("attackPill_Full.png"));
+		Assert.True(Whole("orb_icon.png") && Whole("\"12\"")); // slid up onto the screen
+		Assert.True(Whole("level_orb.png") && Whole("\"2 / 3\""));
 		hud.DarknessOverlay = 0.5f;
 		Assert.Contains(UI.Describe(), l => l.StartsWith("sprite darknessWarning.png at (-64,"));
 		hud.OrbPoint = true;
@@ -191,6 +222,7 @@ public class HudTests : TestScene
 		Commands.Tap("spaceButton_Pause.png");
 		Host.Step(10);
 		Assert.Equal(0f, Time.timeScale);
+		Assert.True(Whole("spaceButton_Replay.png")); // slid in before time stopped
 		Commands.Tap("spaceButton_Play.png");
 		ship.Injure(); ship.Injure();
 		Host.Step(60);

@@ -48,7 +48,7 @@ public class PurchaseTests : TestScene
 	public void TooFewOrbsOfferTheShopOrOnlySayHowMany()
 	{
 		PurchaseUtil.MakePurchase("ExtraHeart", null, false);
-		Assert.Equal("[dialog] Extra Heart: Start every level with one more heart. You need 800 orbs! [Cancel]", LastDialog);
+		Assert.Equal("[dialog] Extra Heart: Start every platform level with one more heart. You need 800 orbs! [Cancel]", LastDialog);
 		Commands.Tap("Cancel");
 
 		PurchaseUtil.MakePurchase("ExtraHeart", null, true);
