@@ -1,7 +1,9 @@
-// The host's title, menu and gate scenes: the first scene with TitleTasks; the menu scene that
-// Loading.Load() reaches, with the top menu, the level select, infinite space and the shop, each
-// with its own toolkit and camera target; and a gate scene for each purchase a level needs.
+// The host's title, menu, gate and film scenes: the first scene with TitleTasks; the menu scene
+// that Loading.Load() reaches, with the top menu, the level select, infinite space and the shop,
+// each with its own toolkit and camera target; a gate scene for each purchase a level needs; and
+// a scene for each film (Cutscene level), whose film ends by itself.
 using System;
+using System.Collections;
 using System.Linq;
 using RenteNor;
 using UnityEngine;
@@ -14,6 +16,8 @@ public static partial class Scenes
 		builders[Loading.menuSceneName] = MenuScene;
 		foreach (var level in LevelManager.instance.Where(l => !string.IsNullOrEmpty(l.purchase)))
 			builders[level.purchase] = GateScene;
+		foreach (var level in LevelManager.instance.Where(l => l.type == LevelType.Cutscene))
+			builders[level.name] = FilmScene;
 	}
 
 	static void Camera2D(float x, float y)
@@ -83,5 +87,30 @@ public static partial class Scenes
 		UIRoot();
 		Camera2D(0, 0);
 		Make("Gate").AddComponent<Gate>();
+	}
+
+	/// <summary>A film level: the "Level" object with Level and the host's Film.</summary>
+	public static void FilmScene()
+	{
+		Camera2D(0, 0);
+		var level = Make("Level", "Level");
+		level.AddComponent<Level>();
+		level.AddComponent<Film>();
+	}
+}
+
+/// <summary>
+/// The host's stand-in for a film, which is not here: it plays for a few seconds, then the level
+/// is won and the game goes on to the next gate or level.
+/// </summary>
+public class Film : MonoBehaviour
+{
+	public float seconds = 5f;
+
+	IEnumerator Start()
+	{
+		yield return new WaitForSeconds(seconds);
+		GetComponent<Level>().Win(false);
+		PurchaseUtil.LoadNextGateOrLevel();
 	}
 }

@@ -117,10 +117,15 @@ public static class Commands
 			.SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.FullName == name || t.Name == name) ?? throw new ArgumentException("no type " + name);
 	}
 
+	/// <summary>Members that store a purchase: only the game's own paths (shop, gates, end screens, through PurchaseUtil) store one.</summary>
+	static readonly string[] storesPurchase = { "GameProgress.AddPurchase", "GameProgress.PurchaseTomePage" };
+
 	/// <summary>A public static member of TYPE, or a public member of its first active component: a method is called, a property or field set (or read without a value).</summary>
 	public static object Call(string typeName, string member, string[] args)
 	{
 		var type = FindType(typeName);
+		if (storesPurchase.Contains(type.Name + "." + member))
+			throw new ArgumentException("call stores no purchase: " + type.Name + "." + member + " is left to the game's own paths");
 		var flags = BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance | BindingFlags.FlattenHierarchy;
 		var members = type.GetMember(member, flags);
 		if (members.Length == 0) throw new ArgumentException("no member " + typeName + "." + member);

@@ -50,7 +50,8 @@ public class CrowmartMenu : MenuBase {
 	static bool InTab(PurchasableItem item, string tab) {
 		if(item.group == "Baby" || item.group == "BabySkin") return tab == "Baby";
 		if(item.cost < 0) return tab == "Orb";
-		return tab == "Assist" && item.cost > 0 && !IsGatePurchase(item.id);
+		// The level skip is the lose screen's skip of one level, not a stored purchase.
+		return tab == "Assist" && item.cost > 0 && !IsGatePurchase(item.id) && item.id != "LevelSkip";
 	}
 
 	static bool IsGatePurchase(string id) {
@@ -105,7 +106,7 @@ public class CrowmartMenu : MenuBase {
 		int row = 0;
 		foreach(PurchasableItem item in Offered()) {
 			PurchasableItem offered = item;
-			float y = -0.15f + 0.12f * row++;
+			float y = -0.15f + 0.1f * row++;
 			UIButton itemButton = BuildButton(_manager, "shop_item.png", UIxAnchor.Center, UIyAnchor.Center, 0f, y);
 			AttatchAnimations(itemButton, () => Buy(offered));
 			sprites.Add(itemButton);

@@ -52,7 +52,12 @@ public class LandMineSprite : MonoBehaviour {
 	protected virtual void ToggleHitboxes(bool enabled) {
 	}
 
+	/// <summary>
+	/// Dies once: the body and its hitboxes no longer break or hurt.
+	/// </summary>
 	public void Die() {
+		Vulnerable = false;
+		ToggleHitboxes(false);
 		_parent.Die();
 	}
 }

@@ -118,9 +118,12 @@ public class EnemyTests : TestScene
 		Seconds(1.6f);
 		Assert.True(flower.attackDone);
 		Assert.True(body.Vulnerable);
+		int killed = AchievementData.KilledEnemyCount;
 		player.Status = PlayerStatus.Attacking;
-		Host.Step(2);
+		Host.Step(6); // an attack of several frames kills it once
 		Assert.Equal(LandMineAIBase.Status.Death, flower.status);
+		Assert.Equal(killed + 1, AchievementData.KilledEnemyCount);
+		Assert.Single(Debug.Lines, l => l.StartsWith("[sound] Break"));
 	}
 
 	[Fact]

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -8,14 +7,6 @@ public class HudTests : TestScene
 {
 	bool Shows(string name) { return UI.Find(name) != null; }
 	int Count(string image) { return UI.Describe().Count(l => l.Contains(" " + image + " ")); }
-
-	/// <summary>Whether an element that shows name (an image, or a text in quotes) lies whole on the screen.</summary>
-	bool Whole(string name)
-	{
-		return UI.Describe().Select(l => Regex.Match(l, " " + Regex.Escape(name) + @" at \((-?\d+), (-?\d+)\) size (\d+)x(\d+)")).Where(m => m.Success)
-			.Select(m => m.Groups.Values.Skip(1).Select(g => int.Parse(g.Value)).ToArray())
-			.Any(f => f[0] >= 0 && f[1] >= 0 && f[0] + f[2] <= Screen.width && f[1] + f[3] <= Screen.height);
-	}
 	T The<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
 	void Load(string level)

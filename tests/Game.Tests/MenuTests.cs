@@ -185,6 +185,8 @@ public class MenuTests : TestScene
 		ToMenu();
 		Assert.True(Shows("Extra Heart 800 orbs"));
 		Assert.False(Shows("Helper Baby 500 orbs"));
+		Assert.False(Shows("Level Skip 300 orbs")); // the lose screen's, not the shop's
+		Assert.True(Whole("\"Reveal Transmissions 400 orbs\""), Shown()); // the last row fits
 		Assert.Null(CrowmartMenu.requestedTab);
 	}
 }

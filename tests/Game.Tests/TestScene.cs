@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -50,6 +52,14 @@ public abstract class TestScene : IDisposable
 	protected static Touch Finger(float x, float y, TouchPhase phase, int id = 0)
 	{
 		return new Touch { fingerId = id, position = new Vector2(x, y), phase = phase };
+	}
+
+	/// <summary>Whether an element that shows name (an image, or a text in quotes) lies whole on the screen.</summary>
+	protected static bool Whole(string name)
+	{
+		return UI.Describe().Select(l => Regex.Match(l, " " + Regex.Escape(name) + @" at \((-?\d+), (-?\d+)\) size (\d+)x(\d+)")).Where(m => m.Success)
+			.Select(m => m.Groups.Values.Skip(1).Select(g => int.Parse(g.Value)).ToArray())
+			.Any(f => f[0] >= 0 && f[1] >= 0 && f[0] + f[2] <= Screen.width && f[1] + f[3] <= Screen.height);
 	}
 
 	/// <summary>A UI with one toolkit, as the scenes have.</summary>
