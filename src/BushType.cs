@@ -23,8 +23,8 @@ public abstract class BushType : MonoBehaviour {
 	protected OTSprite _sprite;
 	protected PlatformSound _sound;
 
-	float targetRotation;
-	bool tippedOver;
+	private float targetRotation;
+	private bool tippedOver;
 
 	protected virtual void Awake() {
 		player = GameObject.FindWithTag("Player").GetComponent<PlatformPlayer>();

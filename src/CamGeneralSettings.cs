@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class CamGeneralSettings : MonoBehaviour {
 	public Vector2 offset = new Vector2(2f, 1f);
-	Transform target;
+	private Transform target;
 
 	protected void Start() {
 		GameObject player = GameObject.FindWithTag("Player");

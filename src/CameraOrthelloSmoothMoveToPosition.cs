@@ -7,7 +7,7 @@ public class CameraOrthelloSmoothMoveToPosition : MonoBehaviour {
 	public Vector3 target;
 	public float smoothTime = 0.3f;
 
-	Vector2 speed;
+	private Vector2 speed;
 
 	protected void Start() {
 		target = transform.position;

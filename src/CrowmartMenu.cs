@@ -12,14 +12,14 @@ public class CrowmartMenu : MenuBase {
 	/// </summary>
 	public static string requestedTab;
 
-	static readonly string[] tabs = { "Orb", "Baby", "Assist" };
+	private static readonly string[] tabs = { "Orb", "Baby", "Assist" };
 
 	public string configName = "Crowmart";
 
-	string currentTab = "Orb";
-	UIText _font;
-	readonly List<UISprite> sprites = new List<UISprite>();
-	readonly List<UITextInstance> texts = new List<UITextInstance>();
+	private string currentTab = "Orb";
+	private UIText _font;
+	private readonly List<UISprite> sprites = new List<UISprite>();
+	private readonly List<UITextInstance> texts = new List<UITextInstance>();
 
 	public override void Load() {
 		if(cameraTarget != null) Camera.main.GetComponent<CameraOrthelloSmoothMoveToPosition>().target = cameraTarget.position;

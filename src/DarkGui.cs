@@ -1,9 +1,12 @@
+using UnityEngine;
+using System.Collections.Generic;
+
 /// <summary>
 /// A full-screen dimming backdrop behind a menu's page; ClearSprites removes what was added.
 /// </summary>
 public class DarkGui {
-	readonly UIToolkit manager;
-	readonly System.Collections.Generic.List<UISprite> sprites = new System.Collections.Generic.List<UISprite>();
+	private readonly UIToolkit manager;
+	private readonly List<UISprite> sprites = new List<UISprite>();
 
 	public DarkGui(UIToolkit manager) {
 		this.manager = manager;
@@ -11,9 +14,9 @@ public class DarkGui {
 
 	public void AddBackground(int depth, float alpha, string spriteName) {
 		UISprite background = manager.addSprite(spriteName, 0, 0, depth);
-		background.setSize(UnityEngine.Screen.width, UnityEngine.Screen.height);
+		background.setSize(Screen.width, Screen.height);
 		background.positionCenter();
-		UnityEngine.Color c = background.color;
+		Color c = background.color;
 		c.a = alpha;
 		background.color = c;
 		sprites.Add(background);

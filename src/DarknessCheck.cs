@@ -4,12 +4,12 @@ using UnityEngine;
 /// Tells onPull, once, when the darkness (layer 14) reaches this object while it can be pulled.
 /// </summary>
 public class DarknessCheck : MonoBehaviour {
-	const int darknessLayer = 14;
+	private const int darknessLayer = 14;
 
 	public bool canBePulled = true;
 	public event System.Action onPull;
 
-	bool pulled;
+	private bool pulled;
 
 	void OnTriggerEnter(Collider other) {
 		Check(other);

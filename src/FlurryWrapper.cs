@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// The game's analytics facade. No analytics service is wired in, so every call goes to the log.
 /// </summary>
 public static class FlurryWrapper {
-	static bool debugLog;
+	private static bool debugLog;
 
 	public static void SetDebugLogEnabled(bool enabled) {
 		debugLog = enabled;

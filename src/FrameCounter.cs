@@ -6,8 +6,8 @@ using UnityEngine;
 public class FrameCounter : MonoBehaviour {
 	public float interval = 5f;
 
-	float since;
-	int frames;
+	private float since;
+	private int frames;
 
 	protected void Awake() {
 		DontDestroyOnLoad(gameObject);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
 /// The gate scene in front of a level that must be bought first; the scene is named after the
@@ -11,8 +10,6 @@ public class Gate : MonoBehaviour {
 	/// The LevelManager index of the level behind this gate, set before the gate scene loads.
 	/// </summary>
 	public static int levelIndex;
-
-	readonly List<UIObject> built = new List<UIObject>();
 
 	string GateId {
 		get { return Application.loadedLevelName; }
@@ -56,14 +53,12 @@ public class Gate : MonoBehaviour {
 	void Text(UIText font, string text, float y) {
 		UITextInstance label = font.addTextInstance(text, 0, 0, 0.8f, -1, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
 		label.positionFromCenter(y, 0f);
-		built.Add(label);
 	}
 
 	void Button(UIToolkit kit, UIText font, string sprite, string label, float y, System.Action onTap) {
 		UIButton button = UIButton.create(kit, sprite, sprite, 0, 0, 1);
 		button.positionFromCenter(y, 0f);
 		button.onTouchUpInside += (UIButton sender) => onTap();
-		built.Add(button);
 		Text(font, label, y);
 	}
 }

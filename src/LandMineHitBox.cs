@@ -5,8 +5,8 @@ using UnityEngine;
 /// attacking player breaks a vulnerable body here, any other touch injures.
 /// </summary>
 public class LandMineHitBox : MonoBehaviour {
-	LandMineSprite _body;
-	PlatformPlayer _player;
+	private LandMineSprite _body;
+	private PlatformPlayer _player;
 
 	void Awake() {
 		_body = transform.parent.GetComponent<LandMineSprite>();

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 [RequireComponent(typeof(Rigidbody))]
 public class LandMineShakeDetector : MonoBehaviour {
-	LandMineAIBase _parent;
+	private LandMineAIBase _parent;
 
 	void Awake() {
 		_parent = transform.parent.GetComponent<LandMineAIBase>();

@@ -5,7 +5,7 @@ using UnityEngine;
 /// level as completed, losing counts a death; both save and show the HUD's end screen, once.
 /// </summary>
 public class Level : MonoBehaviour {
-	public bool Finished { get; private set; }
+	private bool finished;
 
 	/// <summary>
 	/// The level on the object tagged "Level", or null.
@@ -21,8 +21,8 @@ public class Level : MonoBehaviour {
 	/// skipped is true when the level is passed without being played through.
 	/// </summary>
 	public void Win(bool skipped) {
-		if(Finished) return;
-		Finished = true;
+		if(finished) return;
+		finished = true;
 		GameProgress.instance[Application.loadedLevelName].completed = true;
 		RecordPoints(GameProgress.instance[Application.loadedLevelName].detail);
 		GameProgress.instance.Save();
@@ -38,8 +38,8 @@ public class Level : MonoBehaviour {
 	}
 
 	public void Lose() {
-		if(Finished) return;
-		Finished = true;
+		if(finished) return;
+		finished = true;
 		GameProgress.instance.deathCount++;
 		GameProgress.instance.Save();
 		Debug.Log("[level] lost " + Application.loadedLevelName);

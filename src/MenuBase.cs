@@ -60,7 +60,7 @@ public abstract class MenuBase : MonoBehaviour {
 		if(_menuSound == null) _menuSound = (GenericSoundScript)FindObjectOfType(typeof(GenericSoundScript));
 	}
 
-	static int menuChangeFrame = -1;
+	private static int menuChangeFrame = -1;
 
 	/// <summary>
 	/// The back key goes back, but not in the frame a menu was changed, so the menu it returns to

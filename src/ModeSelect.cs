@@ -14,7 +14,7 @@ public class ModeSelect : MenuBase {
 
 	public string configName = "ModeSelect";
 
-	readonly List<UISprite> buttons = new List<UISprite>();
+	private readonly List<UISprite> buttons = new List<UISprite>();
 
 	protected void Start() {
 		Load();

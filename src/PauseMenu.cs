@@ -23,10 +23,10 @@ public abstract class PauseMenu : MonoBehaviour {
 	protected const float END_GRADIENT_OFFSET = 0f;
 	protected const string ORB_CURRENCY_SPRITE_NAME = "orb_icon.png";
 	protected const float slideInDuration = 0.25f;
-	const string letterBoxSprite = "filler.png";
-	const float letterBoxHeight = 0.12f;
+	private const string letterBoxSprite = "filler.png";
+	private const float letterBoxHeight = 0.12f;
 
-	static float scaleFactor = 1f;
+	private static float scaleFactor = 1f;
 
 	public static float ScaleFactor {
 		get { return scaleFactor; }
@@ -47,11 +47,11 @@ public abstract class PauseMenu : MonoBehaviour {
 	protected List<UISprite> hearts;
 	protected float buttonPressScaleFactor = 1f;
 
-	bool pauseButtonVisible = true;
-	bool ended;
-	Coroutine pausing;
-	UISprite letterBoxTop;
-	UISprite letterBoxBottom;
+	private bool pauseButtonVisible = true;
+	private bool ended;
+	private Coroutine pausing;
+	private UISprite letterBoxTop;
+	private UISprite letterBoxBottom;
 
 	public bool PauseButtonVisible {
 		get { return pauseButtonVisible; }

@@ -11,9 +11,9 @@ public class PlatformCollidableAI : MonoBehaviour, ICollidable {
 	public float gravity = 30f;
 	public float maxFallingSpeed = 15f;
 
-	readonly HashSet<Platform> platforms = new HashSet<Platform>();
-	CollisionHandler handler;
-	float fallingSpeed;
+	private readonly HashSet<Platform> platforms = new HashSet<Platform>();
+	private CollisionHandler handler;
+	private float fallingSpeed;
 
 	public Rectangle BoundingBox {
 		get {

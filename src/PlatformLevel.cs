@@ -8,10 +8,10 @@ using System.Collections.Generic;
 /// </summary>
 public class PlatformLevel : Level {
 	public int platformLayer;
-	readonly Dictionary<string, Platform> platforms = new Dictionary<string, Platform>();
-	bool heartLost;
-	PlatformPlayer platformPlayer;
-	PlatformMenu hud;
+	private readonly Dictionary<string, Platform> platforms = new Dictionary<string, Platform>();
+	private bool heartLost;
+	private PlatformPlayer platformPlayer;
+	private PlatformMenu hud;
 
 	protected void Awake() {
 		platformLayer = LayerMask.NameToLayer("Platform");

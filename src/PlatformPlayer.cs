@@ -12,7 +12,7 @@ using System.Collections.Generic;
 /// </summary>
 [RequireComponent(typeof(BoxCollider))]
 public class PlatformPlayer : PlayerMovement, ICollidable {
-	const float slopeProbe = 0.1f;
+	private const float slopeProbe = 0.1f;
 
 	public CAndWSettings settings = new CAndWSettings {
 		movement = new CAndWSettings.BasicMovement { runningSpeed = 4f, slidingSpeed = 5f, climbingSpeed = 2.5f, walkingSpeed = 1.5f },
@@ -38,7 +38,6 @@ public class PlatformPlayer : PlayerMovement, ICollidable {
 	public PlayerState State { get; set; }
 	public PlayerDirection Facing { get; set; }
 	public int Health { get; private set; }
-	public int TemporaryHealth { get; private set; }
 	public float AttackChunksUsed { get; private set; }
 	public CollisionHandler Handler { get; private set; }
 
@@ -62,19 +61,20 @@ public class PlatformPlayer : PlayerMovement, ICollidable {
 		set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
 	}
 
-	readonly HashSet<Platform> platforms = new HashSet<Platform>();
-	BoxCollider box;
-	PlayerControls controls;
-	bool running;
-	bool started;
-	bool quickFall;
-	int quickFallFrame = -1;
-	int launchFrame = -1;
-	int flapsUsed;
-	float actionTimeLeft;
-	float duckTime;
-	bool standRequested;
-	float invulnerableTimeLeft;
+	private readonly HashSet<Platform> platforms = new HashSet<Platform>();
+	private BoxCollider box;
+	private PlayerControls controls;
+	private bool running;
+	private bool started;
+	private bool quickFall;
+	private int quickFallFrame = -1;
+	private int launchFrame = -1;
+	private int flapsUsed;
+	private float actionTimeLeft;
+	private float duckTime;
+	private bool standRequested;
+	private float invulnerableTimeLeft;
+	private int temporaryHealth;
 
 	protected void Awake() {
 		box = GetComponent<BoxCollider>();
@@ -93,7 +93,7 @@ public class PlatformPlayer : PlayerMovement, ICollidable {
 		if(!GameProgress.instance.IsPurchaseActive("TempHeart")) yield break;
 		GameProgress.instance.RemovePurchase("TempHeart");
 		yield return null;
-		TemporaryHealth++;
+		temporaryHealth++;
 		if(OnTemporaryHealthChanged != null) OnTemporaryHealthChanged(1);
 	}
 
@@ -542,8 +542,8 @@ public class PlatformPlayer : PlayerMovement, ICollidable {
 	/// </summary>
 	public void Injure(DamageElement element) {
 		if(!Vulnerable) return;
-		if(TemporaryHealth > 0) {
-			TemporaryHealth--;
+		if(temporaryHealth > 0) {
+			temporaryHealth--;
 			if(OnTemporaryHealthChanged != null) OnTemporaryHealthChanged(-1);
 		}
 		else {
@@ -551,7 +551,7 @@ public class PlatformPlayer : PlayerMovement, ICollidable {
 			if(OnHealthChanged != null) OnHealthChanged(-1);
 		}
 		invulnerableTimeLeft = invulnerableDuration;
-		Debug.Log("[player] hurt, health " + Health + (TemporaryHealth > 0 ? " + " + TemporaryHealth : ""));
+		Debug.Log("[player] hurt, health " + Health + (temporaryHealth > 0 ? " + " + temporaryHealth : ""));
 		if(Health <= 0) Die();
 	}
 

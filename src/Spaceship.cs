@@ -13,17 +13,13 @@ public class Spaceship : MonoBehaviour {
 
 	public event Action<int> HealthChanged;
 
-	float targetVelocity;
-	float velocity;
+	private float targetVelocity;
+	private float velocity;
 
 	public int Health { get; private set; }
 
 	public float TargetHorizontalVelocity {
 		set { targetVelocity = Mathf.Clamp(value, -1f, 1f); }
-	}
-
-	public float HorizontalVelocity {
-		get { return velocity; }
 	}
 
 	protected void Awake() {

@@ -8,9 +8,9 @@ using System.Xml;
 /// it names none. "_" in a tip breaks the line.
 /// </summary>
 public sealed class SurvivalTips {
-	const string tipsFileName = "SurvivalTips.xml";
+	private const string tipsFileName = "SurvivalTips.xml";
 
-	readonly List<KeyValuePair<string, string>> tips = new List<KeyValuePair<string, string>>();
+	private readonly List<KeyValuePair<string, string>> tips = new List<KeyValuePair<string, string>>();
 
 	SurvivalTips() {}
 

@@ -1,3 +1,6 @@
+using UnityEngine;
+using System.Collections.Generic;
+
 /// <summary>
 /// The level pages' paged scroller: a drag past minTouchActivate pixels tells onTouchMinReach
 /// once, so the menu can ignore the tap that ends a swipe.
@@ -5,23 +8,26 @@
 public class UICustomHorizontalScrollable : UIScrollableHorizontalLayout {
 	public float minTouchActivate = 10f;
 	public bool clipping = true;
-	public event System.Action onTouchMinReach;
 
-	float dragged;
-	bool reached;
+	public delegate void TouchEvent();
+
+	public TouchEvent onTouchMinReach;
+
+	private float dragged;
+	private bool reached;
 
 	public UICustomHorizontalScrollable(UIToolkit manager, int spacing) : base(manager, spacing) {
 	}
 
-	public override void onTouchBegan(UnityEngine.Touch touch, UnityEngine.Vector2 touchPos) {
+	public override void onTouchBegan(Touch touch, Vector2 touchPos) {
 		dragged = 0f;
 		reached = false;
 		base.onTouchBegan(touch, touchPos);
 	}
 
-	public override void onTouchMoved(UnityEngine.Touch touch, UnityEngine.Vector2 touchPos) {
+	public override void onTouchMoved(Touch touch, Vector2 touchPos) {
 		dragged += touch.deltaPosition.x;
-		if(!reached && UnityEngine.Mathf.Abs(dragged) > minTouchActivate) {
+		if(!reached && Mathf.Abs(dragged) > minTouchActivate) {
 			reached = true;
 			if(onTouchMinReach != null) onTouchMinReach();
 		}
@@ -32,7 +38,7 @@ public class UICustomHorizontalScrollable : UIScrollableHorizontalLayout {
 	/// Takes every child out and destroys it.
 	/// </summary>
 	public void Clear() {
-		foreach(UIObject child in new System.Collections.Generic.List<UIObject>(_children)) {
+		foreach(UIObject child in new List<UIObject>(_children)) {
 			removeChild(child, true);
 		}
 	}

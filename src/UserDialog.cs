@@ -7,15 +7,11 @@ using System.Collections.Generic;
 /// runs that button's action; taps elsewhere are swallowed.
 /// </summary>
 public static class UserDialog {
-	const string fontName = "font1";
-	const string fontTexture = "font1.png";
-	const int dialogRenderQueue = 5000;
+	private const string fontName = "font1";
+	private const string fontTexture = "font1.png";
+	private const int dialogRenderQueue = 5000;
 
-	static GameObject current;
-
-	public static bool IsShowing {
-		get { return current != null; }
-	}
+	private static GameObject current;
 
 	public static void ShowDialog(string title, string message, string cancelLabel, params DialogAction[] actions) {
 		Close();

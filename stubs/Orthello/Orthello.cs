@@ -59,7 +59,6 @@ public class OTObject : MonoBehaviour
 public class OTSprite : OTObject
 {
 	public bool flipHorizontal;
-	public bool flipVertical;
 	public int frameIndex;
 }
 

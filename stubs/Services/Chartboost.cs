@@ -12,7 +12,5 @@ namespace ChartboostSDK
 	public static class Chartboost
 	{
 		public static void cacheInterstitial(CBLocation location) { }
-		public static bool hasInterstitial(CBLocation location) { return false; }
-		public static void showInterstitial(CBLocation location) { }
 	}
 }

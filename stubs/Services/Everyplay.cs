@@ -4,13 +4,8 @@ public static class Everyplay
 {
 	public enum FaceCamPreviewOrigin { TopLeft, TopRight, BottomLeft, BottomRight }
 	public static bool IsSupported() { return false; }
-	public static bool IsRecording() { return false; }
-	public static void StartRecording() { }
-	public static void StopRecording() { }
 	public static void PlayLastRecording() { }
 	public static void FaceCamRequestRecordingPermission() { }
-	public static void FaceCamStartSession() { }
-	public static void FaceCamStopSession() { }
 	public static void FaceCamSetPreviewOrigin(FaceCamPreviewOrigin origin) { }
 	public static void FaceCamSetPreviewPositionX(int x) { }
 	public static void FaceCamSetPreviewPositionY(int y) { }

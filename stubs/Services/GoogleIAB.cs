@@ -11,8 +11,6 @@ using UnityEngine;
 public class GooglePurchase
 {
 	public string productId;
-	public string orderId;
-	public string purchaseToken;
 	public override string ToString() { return "GooglePurchase " + productId; }
 }
 

@@ -105,7 +105,6 @@ public static class UIObjectAnimationExtensions
 	public static UIAnimation positionTo(this UIObject o, float duration, Vector3 target, Func<float, float> ease) { return Run(o, duration, UIAnimationProperty.Position, o.localPosition, target, ease); }
 	public static UIAnimation positionFrom(this UIObject o, float duration, Vector3 start, Func<float, float> ease) { return Run(o, duration, UIAnimationProperty.Position, start, o.localPosition, ease); }
 	public static UIAnimation positionFromTo(this UIObject o, float duration, Vector3 start, Vector3 target, Func<float, float> ease) { return Run(o, duration, UIAnimationProperty.Position, start, target, ease); }
-	public static UIAnimation eulerAnglesTo(this UIObject o, float duration, Vector3 target, Func<float, float> ease) { return Run(o, duration, UIAnimationProperty.EulerAngles, o.eulerAngles, target, ease); }
 }
 
 /// <summary>Easing curves on 0..1.</summary>

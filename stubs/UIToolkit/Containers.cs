@@ -20,7 +20,6 @@ public abstract class UIAbstractContainer : UIObject
 
 	protected UIAbstractContainer(int spacing) { this.spacing = spacing; }
 
-	public IList<UIObject> Children { get { return _children; } }
 	public override float width { get { return _width; } }
 	public override float height { get { return _height; } }
 

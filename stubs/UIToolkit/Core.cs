@@ -25,7 +25,6 @@ public struct UIEdgeInsets
 	public UIEdgeInsets(int top, int left, int bottom, int right) { this.top = top; this.left = left; this.bottom = bottom; this.right = right; }
 }
 
-public enum UIClippingPlane { Left, Right, Top, Bottom }
 
 public struct UIUVRect
 {
@@ -161,7 +160,6 @@ public class UIToolkit : MonoBehaviour
 	public string texturePackerConfigName = "";
 	public Material material = new Material();
 	public int layer;
-	public Vector2 textureSize = new Vector2(1024, 1024);
 	internal readonly List<UIObject> elements = new List<UIObject>();
 	internal readonly List<ITouchable> touchables = new List<ITouchable>();
 	public bool loaded { get; private set; }
@@ -296,9 +294,7 @@ public class UISprite : UIObject
 	public string imageName { get; protected set; }
 	protected Vector2 size;
 	public bool gameObjectOriginInCenter;
-	public bool clipped;
 	public UIUVRect uvFrame { get; set; }
-	public UIUVRect uvFrameClipped { get; set; }
 	public int depth;
 
 	internal UISprite(UIToolkit manager, string name, int x, int y, int depth, bool originInCenter)
@@ -335,7 +331,6 @@ public class UISprite : UIObject
 	public override Vector2 originOffset { get { return gameObjectOriginInCenter ? new Vector2(size.x / 2f, size.y / 2f) : Vector2.zero; } }
 
 	public void setSize(float w, float h) { size = new Vector2(w, h); }
-	public void setClippedSize(float w, float h, UIClippingPlane plane) { size = new Vector2(w, h); }
 	public void setSpriteImage(string filename) { imageName = filename; size = UIToolkit.ImageSize(filename); }
 
 	/// <summary>Moves the origin to the centre, leaving the sprite where it is.</summary>
@@ -401,12 +396,7 @@ public class UIButton : UITouchableSprite
 	public event Action<UIButton> onTouchDown;
 	public event Action<UIButton> onTouchUpInside;
 	public event Action<UIButton> onTouchUp;
-	public string highlightedImageName { get; private set; }
-
-	UIButton(UIToolkit manager, string file, string highlighted, int x, int y, int depth) : base(manager, file, x, y, depth)
-	{
-		highlightedImageName = highlighted;
-	}
+	UIButton(UIToolkit manager, string file, int x, int y, int depth) : base(manager, file, x, y, depth) { }
 
 	/// <summary>With zero UVs this is an invisible tap catcher of the frame's size.</summary>
 	public UIButton(UIToolkit manager, Rect frame, int depth, UIUVRect uvFrame, UIUVRect highlightedUVframe) : base(frame, depth, uvFrame)
@@ -419,7 +409,7 @@ public class UIButton : UITouchableSprite
 	public static UIButton create(UIToolkit manager, string filename, string highlightedFilename, int xPos, int yPos) { return create(manager, filename, highlightedFilename, xPos, yPos, 1); }
 	public static UIButton create(UIToolkit manager, string filename, string highlightedFilename, int xPos, int yPos, int depth)
 	{
-		return new UIButton(manager, filename, highlightedFilename, xPos, yPos, depth);
+		return new UIButton(manager, filename, xPos, yPos, depth);
 	}
 
 	public override void onTouchBegan(Touch touch, Vector2 touchPos)

@@ -24,7 +24,6 @@ public class UIText
 		fontName = fontFilename;
 	}
 
-	public UITextInstance addTextInstance(string text, float xPos, float yPos) { return addTextInstance(text, xPos, yPos, 1f, 1, Color.white, UITextAlignMode.Left, UITextVerticalAlignMode.Top); }
 	public UITextInstance addTextInstance(string text, float xPos, float yPos, float scale) { return addTextInstance(text, xPos, yPos, scale, 1, Color.white, UITextAlignMode.Left, UITextVerticalAlignMode.Top); }
 	public UITextInstance addTextInstance(string text, float xPos, float yPos, float scale, int depth) { return addTextInstance(text, xPos, yPos, scale, depth, Color.white, UITextAlignMode.Left, UITextVerticalAlignMode.Top); }
 	public UITextInstance addTextInstance(string text, float xPos, float yPos, float scale, int depth, Color color) { return addTextInstance(text, xPos, yPos, scale, depth, color, UITextAlignMode.Left, UITextVerticalAlignMode.Top); }

@@ -24,8 +24,6 @@ namespace UnityEngine
 
 		/// <summary>Makes the named scene's objects; set by the example or a test.</summary>
 		public static Action<string> SceneBuilder;
-		/// <summary>Told of each scene once it is built.</summary>
-		public static Action<string> SceneLoaded;
 
 		/// <summary>Clears everything, DontDestroyOnLoad objects too, and the clocks, input and prefs.</summary>
 		public static void Reset()
@@ -50,7 +48,6 @@ namespace UnityEngine
 			Application.loadedLevelName = name;
 			Debug.Log("[scene] " + name);
 			Build(() => { if (SceneBuilder != null) SceneBuilder(name); });
-			if (SceneLoaded != null) SceneLoaded(name);
 		}
 
 		/// <summary>Runs a builder as a scene load does: every object it makes gets Awake after all are made.</summary>

@@ -12,7 +12,6 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public static Camera main
 		{
@@ -38,7 +37,6 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public Material material = new Material();
-		public Material sharedMaterial { get { return material; } set { material = value; } }
 	}
 
 	/// <summary>Drives float fields of the scripts beside it from key frames (time, value, ...).</summary>
@@ -107,9 +105,9 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f, spread, minDistance = 1f, maxDistance = 500f;
+		public float volume = 1f, spread, minDistance = 1f, maxDistance = 500f;
 		public int priority = 128;
-		public bool loop, playOnAwake = true, mute;
+		public bool loop, playOnAwake = true;
 		public AudioRolloffMode rolloffMode;
 		float endsAt = -1f;
 
@@ -132,7 +130,6 @@ namespace UnityEngine
 	{
 		public static Color color;
 		public static void DrawLine(Vector3 from, Vector3 to) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
 	}
 
 	public static class Social
@@ -141,16 +138,10 @@ namespace UnityEngine
 		public static ILocalUser localUser { get; } = new LocalUser();
 		public static void LoadAchievements(Action<IAchievement[]> callback) { callback(new IAchievement[0]); }
 		public static void LoadAchievementDescriptions(Action<IAchievementDescription[]> callback) { callback(new IAchievementDescription[0]); }
-		public static void ReportProgress(string id, double progress, Action<bool> callback) { if (callback != null) callback(false); }
-		public static void ReportScore(long score, string board, Action<bool> callback) { if (callback != null) callback(false); }
-		public static void ShowAchievementsUI() { }
-		public static void ShowLeaderboardUI() { }
 
 		class LocalUser : ILocalUser
 		{
 			public string id { get { return ""; } }
-			public string userName { get { return ""; } }
-			public bool authenticated { get { return false; } }
 			public void Authenticate(Action<bool> callback) { callback(false); }
 		}
 	}
@@ -161,8 +152,6 @@ namespace UnityEngine.SocialPlatforms
 	public interface ILocalUser
 	{
 		string id { get; }
-		string userName { get; }
-		bool authenticated { get; }
 		void Authenticate(Action<bool> callback);
 	}
 

@@ -16,7 +16,6 @@ namespace UnityEngine
 		internal bool destroyed;
 		public string name { get; set; }
 
-		public int GetInstanceID() { return id; }
 
 		static bool Dead(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 		/// <summary>A destroyed object compares equal to null.</summary>
@@ -34,7 +33,6 @@ namespace UnityEngine
 		/// <summary>Takes effect at the end of the frame.</summary>
 		public static void Destroy(Object o) { if (!Dead(o)) Host.QueueDestroy(o, 0f); }
 		public static void Destroy(Object o, float delay) { if (!Dead(o)) Host.QueueDestroy(o, delay); }
-		public static void DestroyImmediate(Object o) { if (!Dead(o)) Host.DestroyNow(o); }
 		public static void DontDestroyOnLoad(Object o)
 		{
 			var go = o as GameObject ?? (o as Component)?.gameObject;
@@ -47,7 +45,6 @@ namespace UnityEngine
 			return Host.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components)
 				.Where(c => !c.destroyed && t.IsInstanceOfType(c)).Cast<Object>().ToArray();
 		}
-		internal virtual void OnDestroyed() { }
 	}
 
 	public sealed class GameObject : Object
@@ -70,7 +67,6 @@ namespace UnityEngine
 		}
 
 		public GameObject gameObject { get { return this; } }
-		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 
 		public void SetActive(bool value)
@@ -89,8 +85,7 @@ namespace UnityEngine
 		public Component AddComponent(Type t)
 		{
 			foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (req != null && GetComponent(req) == null) AddComponent(req);
+				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			var c = (Component)Activator.CreateInstance(t, true);
 			c.attach(this);
 			components.Add(c);
@@ -110,14 +105,7 @@ namespace UnityEngine
 
 		public static GameObject Find(string name) { return Host.Objects.FirstOrDefault(g => g.activeInHierarchy && g.name == name); }
 		public static GameObject FindWithTag(string tag) { return Host.Objects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return Host.Objects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
-
-		public void SendMessage(string method, object arg = null)
-		{
-			foreach (var c in components.ToArray())
-				if (!c.destroyed && c is MonoBehaviour) ((MonoBehaviour)c).invoke(method, arg == null ? null : new[] { arg });
-		}
 	}
 
 	public class Component : Object
@@ -142,7 +130,6 @@ namespace UnityEngine
 		public AudioSource audio { get { return owner.audio; } }
 		public Renderer renderer { get { return owner.renderer; } }
 		public Animation animation { get { return owner.animation; } }
-		public void SendMessage(string method, object arg = null) { owner.SendMessage(method, arg); }
 	}
 
 	public class Behaviour : Component
@@ -160,7 +147,6 @@ namespace UnityEngine
 					((MonoBehaviour)this).invoke(value ? "OnEnable" : "OnDisable");
 			}
 		}
-		public bool isActiveAndEnabled { get { return isEnabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -180,7 +166,6 @@ namespace UnityEngine
 			return m;
 		}
 
-		internal bool hasMessage(string name) { return FindMethod(GetType(), name) != null; }
 
 		/// <summary>Calls a message by name; an IEnumerator result runs as a coroutine.</summary>
 		internal object invoke(string name, object[] args = null)
@@ -211,7 +196,6 @@ namespace UnityEngine
 		public void StopAllCoroutines() { Host.StopCoroutines(this, null); }
 		public void Invoke(string methodName, float time) { StartCoroutine(Delayed(methodName, time)); }
 		IEnumerator Delayed(string methodName, float time) { yield return new WaitForSeconds(time); invoke(methodName); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class YieldInstruction { }
@@ -231,7 +215,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
 	public class Transform : Component, IEnumerable
 	{
@@ -255,8 +238,6 @@ namespace UnityEngine
 			}
 		}
 		public Transform root { get { var t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int i) { return children[i]; }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 		public Transform Find(string n) { return children.FirstOrDefault(c => c.gameObject.name == n); }
 
@@ -283,7 +264,6 @@ namespace UnityEngine
 			set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		/// <summary>Rotates in local space.</summary>
 		public void Rotate(float x, float y, float z) { localRotation = localRotation * Quaternion.Euler(x, y, z); }
@@ -316,13 +296,10 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type t) { m_Type0 = t; }
-		public RequireComponent(Type t0, Type t1) { m_Type0 = t0; m_Type1 = t1; }
-		public RequireComponent(Type t0, Type t1, Type t2) { m_Type0 = t0; m_Type1 = t1; m_Type2 = t2; }
 	}
 	public sealed class ExecuteInEditMode : Attribute { }
 	public sealed class HideInInspector : Attribute { }
-	public sealed class SerializeField : Attribute { }
 	public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
 }

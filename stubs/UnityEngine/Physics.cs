@@ -10,7 +10,6 @@ namespace UnityEngine
 	public abstract class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger = true;
 		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 		public abstract Bounds bounds { get; }
 
@@ -63,8 +62,6 @@ namespace UnityEngine
 
 	public class Rigidbody : Component
 	{
-		public bool isKinematic = true;
-		public bool useGravity;
 	}
 
 	public struct RaycastHit
@@ -152,7 +149,6 @@ namespace UnityEngine
 		};
 		public int value;
 		public static int NameToLayer(string name) { int l; return layers.TryGetValue(name, out l) ? l : -1; }
-		public static string LayerToName(int layer) { return layers.FirstOrDefault(p => p.Value == layer).Key ?? ""; }
 		public static implicit operator int(LayerMask m) { return m.value; }
 		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
 	}

@@ -38,7 +38,6 @@ namespace UnityEngine
 		public Vector2 position;
 		public Vector2 deltaPosition;
 		public float deltaTime;
-		public int tapCount;
 		public TouchPhase phase;
 	}
 
@@ -102,7 +101,6 @@ namespace UnityEngine
 		public static string loadedLevelName = "";
 		public static RuntimePlatform platform = RuntimePlatform.Android;
 		public static int targetFrameRate = -1;
-		public static bool isEditor { get { return false; } }
 		public static bool quitRequested;
 
 		/// <summary>Loads at the end of the frame, as Unity does.</summary>
@@ -131,7 +129,6 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, object> values = new Dictionary<string, object>();
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
-		public static void DeleteKey(string key) { values.Remove(key); }
 		public static void DeleteAll() { values.Clear(); }
 		public static void Save() { }
 		public static int GetInt(string key, int d = 0) { object v; return values.TryGetValue(key, out v) && v is int ? (int)v : d; }
@@ -160,12 +157,11 @@ namespace UnityEngine
 	}
 
 	/// <summary>Reads a local file, given as a plain path or a file:// URL, at once.</summary>
-	public class WWW : YieldInstruction, IDisposable
+	public class WWW : YieldInstruction
 	{
 		public string url { get; private set; }
 		public string text { get; private set; }
 		public string error { get; private set; }
-		public bool isDone { get { return true; } }
 
 		public WWW(string url)
 		{
@@ -174,7 +170,5 @@ namespace UnityEngine
 			if (File.Exists(path)) text = File.ReadAllText(path);
 			else { text = ""; error = "Couldn't open file " + path; }
 		}
-
-		public void Dispose() { }
 	}
 }

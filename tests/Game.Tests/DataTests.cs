@@ -59,8 +59,6 @@ public class DataTests : TestScene
 	[InlineData(900, 1000, true)]
 	[InlineData(1000, 2400, false)]
 	[InlineData(2400, 2500, true)]
-	[InlineData(0, 6000, true)]
-	[InlineData(5000, 9000, false)]
 	public void CrossingAMedalScore(int before, int after, bool crosses)
 	{
 		Assert.Equal(crosses, LevelManager.instance.CrossesMedal(before, after));

@@ -265,7 +265,6 @@ public class EnemyTests : TestScene
 		Host.Step(2);
 		Assert.False(gopher.collider.enabled);
 
-		foreach (var x in new[] { 104f, 108f, 120f }) darkness.MoveTo(x, 0f);
 		darkness.MoveTo(104f, 0f); Host.Step(2);
 		Assert.NotNull(GameObject.Find("CityBird").GetComponent<DarknessPull>());
 		Assert.Null(GameObject.Find("CityBird").GetComponent<CityBird>());

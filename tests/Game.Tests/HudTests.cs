@@ -139,7 +139,7 @@ public class HudTests : TestScene
 		Assert.True(Shows("Dive"));
 		hud.ShowTip("Keep_moving", 1f);
 		Host.Step(3);
-		Assert.True(Shows("Keep\nmoving") || Shows("Keep_moving"));
+		Assert.True(Shows("Keep_moving"));
 	}
 
 	[Fact]
@@ -172,7 +172,8 @@ public class HudTests : TestScene
 		for (int i = 0; i < 3; i++) { player.Injure(DamageElement.Normal); Host.Step(50); }
 		Assert.False(GameProgress.instance["1-3"].detail.ThirdPoint);
 		Host.Step(40);
-		Assert.True(Shows("whoops!") || Shows("assist_heart.png"));
+		Assert.True(Shows("whoops!"));
+		Assert.True(Shows("assist_heart.png"));
 		Assert.True(Shows("next_level.png"), string.Join("\n", UI.Describe()));
 		Commands.Tap("assist_heart.png");
 		Commands.Tap("Use Orbs");
@@ -185,7 +186,7 @@ public class HudTests : TestScene
 		Host.Step();
 		Assert.Equal("1-3", Application.loadedLevelName);
 		Host.Step(3);
-		Assert.Equal(1, The<PlatformPlayer>().TemporaryHealth);
+		Assert.Equal(1, Count("cw_lifeTemp.png"));
 	}
 
 	[Fact]
@@ -199,7 +200,9 @@ public class HudTests : TestScene
 		Assert.True(ship.transform.position.x > 3f);
 		Commands.Run("tilt -0.1");
 		Host.Step(30);
-		Assert.Equal(-0.3f * ship.maxSpeed, ship.HorizontalVelocity, 3);
+		float x = ship.transform.position.x;
+		Host.Step(30); // a second at the eased speed
+		Assert.Equal(x - 0.3f * ship.maxSpeed, ship.transform.position.x, 2);
 		ship.Injure();
 		Assert.Equal(2, Count("space_Life.png"));
 		var hud = The<SpaceHUD>();

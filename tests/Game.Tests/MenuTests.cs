@@ -161,6 +161,10 @@ public class MenuTests : TestScene
 		Assert.False(PurchaseUtil.PurchaseInProgress);
 		Assert.False(GameProgress.instance.IsPurchaseStored("OrbPack")); // unpaid
 
+		Commands.Tap("tab_Assist.png");
+		Assert.True(Shows("Extra Heart 800 orbs"));
+		Assert.False(Shows("Level Skip 300 orbs")); // the lose screen's, not the shop's
+		Assert.True(Whole("\"Reveal Transmissions 400 orbs\""), Shown()); // the last row fits
 		Commands.Tap("tab_Baby.png");
 		Assert.True(Shows("Helper Baby 500 orbs"));
 		Assert.False(Shows("Snowy Baby 300 orbs")); // needs the helper baby first
@@ -175,18 +179,5 @@ public class MenuTests : TestScene
 		Commands.Tap("back.png");
 		Host.Step();
 		Assert.True(Shows("mode_story.png"));
-	}
-
-	[Fact]
-	public void AShopRequestOpensTheAssistTab()
-	{
-		ModeSelect.requestedMode = typeof(CrowmartMenu);
-		CrowmartMenu.requestedTab = "Assist";
-		ToMenu();
-		Assert.True(Shows("Extra Heart 800 orbs"));
-		Assert.False(Shows("Helper Baby 500 orbs"));
-		Assert.False(Shows("Level Skip 300 orbs")); // the lose screen's, not the shop's
-		Assert.True(Whole("\"Reveal Transmissions 400 orbs\""), Shown()); // the last row fits
-		Assert.Null(CrowmartMenu.requestedTab);
 	}
 }

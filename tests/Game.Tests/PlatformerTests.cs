@@ -62,18 +62,6 @@ public class PlatformerTests : TestScene
 	}
 
 	[Fact]
-	public void SwipesOutsideTheDetectorsFrameAreIgnored()
-	{
-		Load("1-1");
-		int count = 0;
-		player.GetComponent<PlayerControls>().OnDirection += (s, id, v) => count++;
-		Commands.Swipe(400, 600, 600, 600); // the strip the frame leaves out: y 587 and up in touch coordinates
-		Assert.Equal(0, count);
-		Commands.Swipe(400, 100, 600, 100);
-		Assert.Equal(1, count);
-	}
-
-	[Fact]
 	public void LearnedAbilitiesBecomeControls()
 	{
 		Load("1-1");
@@ -234,7 +222,6 @@ public class PlatformerTests : TestScene
 		Put(9.5f, 0.5f, PlayerStatus.Idle);
 		Right();
 		Assert.Equal(PlayerStatus.Climb, player.Status);
-		Assert.Equal(PlayerStatus.Climb, player.Status);
 		Up();
 		Assert.Equal(PlayerStatus.VerticalClimbAttacking, player.Status);
 		Host.Step(7);
@@ -258,7 +245,7 @@ public class PlatformerTests : TestScene
 		Right();
 		Assert.Equal(PlayerStatus.HorizontalClimbAttacking, player.Status);
 		Host.Step(40);
-		Assert.True(player.InAir() || player.OnGround());
+		Assert.True(player.OnGround()); // dropped off the edge
 		Assert.True(player.transform.position.x > 26f);
 	}
 

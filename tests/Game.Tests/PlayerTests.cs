@@ -40,23 +40,6 @@ public class PlayerTests : TestScene
 	}
 
 	[Fact]
-	public void ATemporaryHeartBoughtBeforeTheTryIsSpentFirst()
-	{
-		GameProgress.instance.AddPurchase("TempHeart");
-		Host.LoadScene("1-1");
-		var player = GameObject.FindWithTag("Player").GetComponent<PlatformPlayer>();
-		var temporary = new List<int>();
-		player.OnTemporaryHealthChanged += temporary.Add;
-		Host.Step(2);
-		Assert.Equal(1, player.TemporaryHealth);
-		Assert.False(GameProgress.instance.IsPurchaseStored("TempHeart"));
-		player.Injure(DamageElement.Normal);
-		Assert.Equal(0, player.TemporaryHealth);
-		Assert.Equal(3, player.Health);
-		Assert.Equal(new[] { 1, -1 }, temporary);
-	}
-
-	[Fact]
 	public void EffectsSitAtThePlayerAndGoAfterOnePlay()
 	{
 		var player = Load("1-1");

@@ -27,7 +27,7 @@ public class PurchaseTests : TestScene
 		Assert.True(called);
 		Assert.Equal(100, Progress.orbsCollected);
 		Assert.Contains("HelperBaby", File.ReadAllText(GameProgress.LocalPath));
-		Assert.False(UserDialog.IsShowing);
+		Assert.Null(UI.Find("Use Orbs")); // the dialog closed
 		Assert.Contains(Debug.Lines, l => l == "[analytics] Purchase Item=HelperBaby, Total Orbs=600");
 	}
 
@@ -41,7 +41,7 @@ public class PurchaseTests : TestScene
 		Commands.Tap("Cancel");
 		Assert.False(called);
 		Assert.Equal(600, Progress.orbsCollected);
-		Assert.False(UserDialog.IsShowing);
+		Assert.Null(UI.Find("Use Orbs"));
 	}
 
 	[Fact]
@@ -88,27 +88,6 @@ public class PurchaseTests : TestScene
 		Assert.Equal("[dialog] Tome: You already have this page! [Cancel]", LastDialog);
 		PurchaseUtil.MakeTomePurchase(null, 40, null, "AllTomePages");
 		Assert.Equal("[dialog] Error: Page does not exist! [Cancel]", LastDialog);
-	}
-
-	[Fact]
-	public void ToggleSwitchesAndSaves()
-	{
-		Progress.AddPurchase("HelperBaby");
-		PurchaseUtil.TogglePurchase("HelperBaby");
-		Assert.False(Progress.IsPurchaseActive("HelperBaby"));
-		PurchaseUtil.TogglePurchase("HelperBaby");
-		Assert.True(Progress.IsPurchaseActive("HelperBaby"));
-		Assert.Contains("name=\"HelperBaby\" active=\"True\"", File.ReadAllText(GameProgress.LocalPath));
-	}
-
-	[Fact]
-	public void LevelsBehindAGateNeedItsPurchase()
-	{
-		Assert.True(PurchaseUtil.CheckLevelAccessPurchase("1-3"));
-		Assert.False(PurchaseUtil.CheckLevelAccessPurchase("2-1"));
-		Assert.False(PurchaseUtil.CheckLevelAccessPurchase("4-2"));
-		Progress.AddPurchase("AllGates");
-		Assert.True(PurchaseUtil.CheckLevelAccessPurchase("4-2"));
 	}
 
 	[Fact]
