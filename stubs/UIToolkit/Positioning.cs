@@ -20,7 +20,8 @@ public static class IPositionableExtensions
 	/// </summary>
 	static void Place(IPositionable o, float fx, float fy, float dx, float dy, UIxAnchor ax, UIyAnchor ay)
 	{
-		float x = fx * ParentSize(o).x + (ax == UIxAnchor.Right ? -dx : dx), y = fy * ParentSize(o).y + (ay == UIyAnchor.Bottom ? -dy : dy);
+		var size = ParentSize(o);
+		float x = fx * size.x + (ax == UIxAnchor.Right ? -dx : dx), y = fy * size.y + (ay == UIyAnchor.Bottom ? -dy : dy);
 		float left = ax == UIxAnchor.Center ? x - o.width / 2f : ax == UIxAnchor.Right ? x - o.width : x;
 		float top = ay == UIyAnchor.Center ? y - o.height / 2f : ay == UIyAnchor.Bottom ? y - o.height : y;
 		var origin = o.originOffset;
@@ -31,7 +32,8 @@ public static class IPositionableExtensions
 	/// <summary>Place with the offsets as fractions of the parent's size.</summary>
 	static void PlaceFraction(IPositionable o, float fx, float fy, float dx, float dy, UIxAnchor ax, UIyAnchor ay)
 	{
-		Place(o, fx, fy, dx * ParentSize(o).x, dy * ParentSize(o).y, ax, ay);
+		var size = ParentSize(o);
+		Place(o, fx, fy, dx * size.x, dy * size.y, ax, ay);
 	}
 
 	static T Keep<T>(T o, Action place) where T : IPositionable

@@ -5,7 +5,6 @@ using Xunit;
 /// <summary>Jobs 16 to 21: the level HUDs, the space and falling levels, the intro run, the pedestal slideshow and the vignette.</summary>
 public class HudTests : TestScene
 {
-	bool Shows(string name) { return UI.Find(name) != null; }
 	int Count(string image) { return UI.Describe().Count(l => l.Contains(" " + image + " ")); }
 	T The<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 

@@ -6,8 +6,6 @@ using Xunit;
 /// <summary>Jobs 14 and 15: the title screen and the menus, driven by taps and swipes as a player would.</summary>
 public class MenuTests : TestScene
 {
-	bool Shows(string name) { return UI.Find(name) != null; }
-
 	static string Shown() { return string.Join("\n", UI.Describe()); }
 
 	void ToMenu()

@@ -54,6 +54,9 @@ public abstract class TestScene : IDisposable
 		return new Touch { fingerId = id, position = new Vector2(x, y), phase = phase };
 	}
 
+	/// <summary>Whether a visible button, sprite or text that shows name lies at least partly on the screen.</summary>
+	protected static bool Shows(string name) { return UI.Find(name) != null; }
+
 	/// <summary>Whether an element that shows name (an image, or a text in quotes) lies whole on the screen.</summary>
 	protected static bool Whole(string name)
 	{
