@@ -57,6 +57,8 @@ public static partial class Scenes
 	{
 		UIRoot();
 		Camera2D(0, 0);
+		// The corner buttons are placed past the screen's corner; their art is large enough to reach in.
+		UIToolkit.imageSizes["crowmart.png"] = UIToolkit.imageSizes["games_leaderboards_white.png"] = new Vector2(160, 160);
 		GameObject.FindWithTag("MainCamera").AddComponent<CameraOrthelloSmoothMoveToPosition>();
 		Sounds<GenericSoundScript>(Make("Menu Sound"), "Swipe", "Click");
 

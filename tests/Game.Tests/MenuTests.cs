@@ -129,6 +129,9 @@ public class MenuTests : TestScene
 		Assert.True(Shows("infiniteSpaceMedal_SILVER.png"));
 		Assert.False(Shows("infiniteSpaceMedal_GOLD.png"));
 		Assert.True(Shows("5000"));
+		Commands.Tap("games_leaderboards_white.png");
+		Assert.Contains("[dialog] Leaderboards: Leaderboards not available on this platform. [Ok]", Debug.Lines);
+		Commands.Tap("Ok");
 		Commands.Tap("levelButton_S1.png");
 		Host.Step();
 		Assert.Equal("InfiniteSpace", Application.loadedLevelName);
