@@ -162,8 +162,6 @@ public class PlatformPlayer : PlayerMovement, ICollidable {
 			velocity = new Vector2(dir * DuckSpeed(), 0f);
 			break;
 		case PlayerStatus.Attacking:
-			velocity = new Vector2(dir * settings.attack.speed, 0f);
-			break;
 		case PlayerStatus.AirAttacking:
 			velocity = new Vector2(dir * settings.attack.speed, 0f);
 			break;
@@ -171,13 +169,11 @@ public class PlatformPlayer : PlayerMovement, ICollidable {
 			velocity = new Vector2(0f, -settings.dive.speed);
 			break;
 		case PlayerStatus.Climb:
+		case PlayerStatus.CeilingClimbing:
 			velocity = new Vector2(dir * settings.movement.climbingSpeed, settings.movement.climbingSpeed);
 			break;
 		case PlayerStatus.VerticalClimbAttacking:
 			velocity = new Vector2(dir * settings.movement.climbingSpeed, settings.attack.speed);
-			break;
-		case PlayerStatus.CeilingClimbing:
-			velocity = new Vector2(dir * settings.movement.climbingSpeed, settings.movement.climbingSpeed);
 			break;
 		case PlayerStatus.HorizontalClimbAttacking:
 			velocity = new Vector2(dir * settings.attack.speed, settings.movement.climbingSpeed);
