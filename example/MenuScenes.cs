@@ -79,7 +79,7 @@ public static partial class Scenes
 		};
 		int movie = 1;
 		levels.cutscenes = LevelManager.instance.Where(l => l.type == LevelType.Cutscene)
-			.Select(l => new LevelSelectMenu.LevelIcon { name = l.name, iconName = string.Format("levelSelect_Movie0{0}.png", movie++) }).ToArray();
+			.Select(l => new LevelSelectMenu.LevelIcon { name = l.name, iconName = string.Format("levelSelect_Movie{0:00}.png", movie++) }).ToArray();
 		Menu<InfiniteSpaceMenu>("InfiniteSpace", 40f).configName = "InfiniteSpaceMenu";
 		Menu<CrowmartMenu>("Crowmart", 60f);
 	}

@@ -72,9 +72,8 @@ public static class Credits
 
 				XmlAttribute sizeAttr = groups[i].Attributes["size"];
 				if( sizeAttr != null ) {
-					// float.Parse follows the current culture, so a decimal point can be misread
-					// on locales that use a comma.
-					creditGroups[i].size = float.Parse(sizeAttr.Value);
+					// The size is written with a decimal point whatever the device's locale.
+					creditGroups[i].size = float.Parse(sizeAttr.Value, System.Globalization.CultureInfo.InvariantCulture);
 				}
 
 

@@ -224,7 +224,8 @@ public class DemonCrow : MonoBehaviour, IAIActivator, IKillable {
 	public void Setup(GameObject obj) {
 		
 		status = DemonCrow.Status.Flying;
-		// Pooled crows re-enable the collider that Die turned off.
+		// Pooled crows are vulnerable again and re-enable the collider that Die turned off.
+		Vulnerable = true;
 		collider.enabled = true;
 
 		transform.position = obj.transform.position;

@@ -753,11 +753,11 @@ public class FallingGUI : PauseMenu
       splatter.eulerAngles = new Vector3(0f, 0f, Random.value * 360);
       splatter.alphaTo(Random.Range(splatterMinimumFadeInDuration, splatterMaximumFadeInDuration), 1f, Easing.Exponential.easeIn);
       
-      // The splatter sprite stays in the toolkit after fading out; it is not destroyed here.
       yield return new WaitForSeconds(splatterDuration);
       
-      // Fade out length is picked at random between the minimum and maximum fade out durations.
-      splatter.alphaTo(Random.Range(splatterMinimumFadeOutDuration, splatterMaximumFadeOutDuration), 0f, Easing.Sinusoidal.easeIn);
+      // Fade out length is picked at random between the minimum and maximum fade out durations;
+      // the splatter is destroyed once it has faded out.
+      splatter.alphaTo(Random.Range(splatterMinimumFadeOutDuration, splatterMaximumFadeOutDuration), 0f, Easing.Sinusoidal.easeIn).onComplete = splatter.destroy;
     }
 
     #endregion

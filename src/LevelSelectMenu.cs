@@ -190,14 +190,13 @@ public class LevelSelectMenu : MenuBase
 	protected void Reset()
 	{
 		// The cutscene icon names are numbered in list order with two digits, for example the 3rd
-		// is levelSelect_Movie03.png and the 12th is levelSelect_Movie112.png, because the tens
-		// digit comes before the full count.
+		// is levelSelect_Movie03.png and the 12th is levelSelect_Movie12.png.
 		List<LevelIcon> cutsceneButtonSprites = new List<LevelIcon>();
 		int currentCutScenes = 1;
 		foreach(LevelDetails details in LevelManager.instance) {
 			if (details.type == LevelType.Cutscene) {
 				cutsceneButtonSprites.Add(new LevelIcon() { name = details.name, 
-					iconName = string.Format("levelSelect_Movie{0}{1}.png", currentCutScenes / 10, currentCutScenes++) });
+					iconName = string.Format("levelSelect_Movie{0:00}.png", currentCutScenes++) });
 			}
 		}
 		cutscenes = cutsceneButtonSprites.ToArray();

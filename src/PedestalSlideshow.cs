@@ -232,7 +232,10 @@ public class PedestalSlideshow : MonoBehaviour
 						}
 						button.destroy();
 						if (imageReplacement != null)
+						{
 							imageReplacement.destroy();
+							imageReplacement = null;
+						}
 						// The old toolkit is dropped once its atlas is no longer needed; the one
 						// on this object is removed as components, not by destroying the object
 						// that runs this script.

@@ -12,12 +12,13 @@ public class Platform
     }
 
     /// <summary>
-    /// eulerAngles.z lies in 0 to 360, so the -0.3 test never holds; any rotation above 0.3
-    /// degrees, including 359, counts as sliding.
+    /// eulerAngles.z lies in 0 to 360, so angles above 180 are taken as negative; a tilt of more
+    /// than 0.3 degrees either way counts as sliding.
     /// </summary>
     public static bool IsSliding(GameObject go)
     {
         float rot = go.transform.eulerAngles.z;
+        if (rot > 180f) rot -= 360f;
         return rot <= -0.3f || rot > 0.3f;
     }
 

@@ -128,6 +128,7 @@ public class PlatformMenu : PauseMenu
 	private int _attackMeterShowCount;
 
 	private HashSet<CollectibleAbility> builtControlPopups;
+	private HashSet<CollectibleAbility> builtLockedControls;
 
 	private int abilityCount;
 
@@ -405,6 +406,7 @@ public class PlatformMenu : PauseMenu
 		_orbCountUpdateCount = 0;
 		_controls = GameObject.FindWithTag("Player").GetComponent<PlayerControls>();
 		builtControlPopups = new HashSet<CollectibleAbility>();
+		builtLockedControls = new HashSet<CollectibleAbility>();
 		lockedControls = new LinkedList<UISprite>();
 		controlsLabels = new LinkedList<UITextInstance>();
 		abilityCount = 0;
@@ -1087,6 +1089,7 @@ public class PlatformMenu : PauseMenu
 				lockedControl.destroy();
 			}
 			lockedControls.Clear();
+			builtLockedControls.Clear();
 		}
 		if (controlsPopupToolkit == null)
 		{
@@ -1165,6 +1168,9 @@ public class PlatformMenu : PauseMenu
 			}
 			return;
 		}
+		// builtLockedControls keeps a second placeholder off while the ability count is unchanged.
+		if (!builtLockedControls.Add(ability))
+			return;
 		UISprite node = controlsPopupToolkit.addSprite("Controls_ButtonBacking_Locked.png", 0, 0, -1);
 		node.setSize(node.width * PauseMenu.ScaleFactor, node.height * PauseMenu.ScaleFactor);
 		node.parentUIObject = controlsPopupBackgroud;

@@ -48,7 +48,9 @@ public class ShadowCreature : MonoBehaviour {
 			// Animations stop before the pull so the sprite offsets freeze.
 			StopAllCoroutines();
 			collider.enabled = false;
-			bodySprite.frameIndex = pullFrame;
+			if (bodySprite != null) {
+				bodySprite.frameIndex = pullFrame;
+			}
 			pullScript.enabled = true;
 			if (headSprite != null) {
 				Destroy(headSprite.gameObject);
@@ -65,9 +67,9 @@ public class ShadowCreature : MonoBehaviour {
 			// Alternating sign keeps each sprite bouncing between two positions.
 			distance = -distance;
 			if (!laughed) {
-				// The laugh plays once, the first time the body is left of laughPos in the
-				// viewport, 0.9 meaning 90% across the screen.
-				Vector3 view = Camera.main.WorldToViewportPoint(bodySprite.transform.position);
+				// The laugh plays once, the first time the body (the head when there is none) is
+				// left of laughPos in the viewport, 0.9 meaning 90% across the screen.
+				Vector3 view = Camera.main.WorldToViewportPoint((bodySprite != null ? bodySprite : sprite).transform.position);
 				if (view.x < laughPos) {
 					sound.PlayGenericSound("Laugh");
 					laughed = true;

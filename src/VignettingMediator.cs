@@ -34,9 +34,12 @@ public class VignettingMediator : MonoBehaviour {
 	}
 	
 	protected void OnEnable() {
-		vignetting = GetComponent<Vignetting>();
-		// The current component value becomes the initial requested intensity.
-		requestedIntesity = vignetting.intensity;
+		// On the first enable the current component value becomes the initial requested intensity;
+		// a later one keeps the request, since the component may hold the floor.
+		if (vignetting == null) {
+			vignetting = GetComponent<Vignetting>();
+			requestedIntesity = vignetting.intensity;
+		}
 	}
 	
 	public void DisableVignetting() {

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -67,8 +68,10 @@ public class DataTests : TestScene
 	[Fact]
 	public void CreditsLoadTheirGroupsOnce()
 	{
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a device whose locale writes a decimal comma
 		Credits.creditGroups = null;
-		Credits.LoadCredits();
+		try { Credits.LoadCredits(); } finally { CultureInfo.CurrentCulture = culture; }
 		var groups = Credits.creditGroups;
 		Assert.Equal(7, groups.Length);
 		Assert.Equal(Credits.TextFont.font3, groups[0].font);
