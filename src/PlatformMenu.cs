@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -224,16 +223,16 @@ public class PlatformMenu : PauseMenu
 	{
 		set
 		{
-			bool flag = !value;
+			bool hidden = !value;
 			foreach (UISprite attackPillBackground in attackPillBackgrounds)
 			{
-				attackPillBackground.hidden = flag;
+				attackPillBackground.hidden = hidden;
 			}
 			foreach (UISprite attackPill in attackPills)
 			{
-				attackPill.hidden = flag;
+				attackPill.hidden = hidden;
 			}
-			attackBar.hidden = flag;
+			attackBar.hidden = hidden;
 		}
 	}
 
@@ -242,22 +241,22 @@ public class PlatformMenu : PauseMenu
 		set
 		{
 			_pauseButton.disabled = value;
-			bool flag = !value;
-			PauseButtonVisible = flag;
-			_playButton.hidden = flag;
-			_playSprite.hidden = flag;
-			_menuBackground.hidden = flag;
-			_levelNameLabel.hidden = flag;
-			_menuReplayButton.hidden = flag;
-			_menuStagesButton.hidden = flag;
-			_menuSoundButton.hidden = flag;
-			_menuControlsButton.hidden = flag;
-			_orbsPointSprite.hidden = flag;
-			_orbsPointLabel.hidden = flag;
-			_animalPointSprite.hidden = flag;
-			_animalPointLabel.hidden = flag;
-			_heartPointSprite.hidden = flag;
-			_heartPointLabel.hidden = flag;
+			bool hidden = !value;
+			PauseButtonVisible = hidden;
+			_playButton.hidden = hidden;
+			_playSprite.hidden = hidden;
+			_menuBackground.hidden = hidden;
+			_levelNameLabel.hidden = hidden;
+			_menuReplayButton.hidden = hidden;
+			_menuStagesButton.hidden = hidden;
+			_menuSoundButton.hidden = hidden;
+			_menuControlsButton.hidden = hidden;
+			_orbsPointSprite.hidden = hidden;
+			_orbsPointLabel.hidden = hidden;
+			_animalPointSprite.hidden = hidden;
+			_animalPointLabel.hidden = hidden;
+			_heartPointSprite.hidden = hidden;
+			_heartPointLabel.hidden = hidden;
 		}
 	}
 
@@ -329,11 +328,11 @@ public class PlatformMenu : PauseMenu
 			// settles; an equal value only refreshes the hide timer.
 			if (value > result)
 			{
-				_orbCount.scaleFromTo(0.5f, orbCountScaleUp, new Vector3(1f, 1f, 1f), new Func<float, float>(Easing.Linear.easeInOut));
+				_orbCount.scaleFromTo(0.5f, orbCountScaleUp, new Vector3(1f, 1f, 1f), Easing.Linear.easeInOut);
 			}
 			else if (value < result)
 			{
-				_orbCount.scaleFromTo(0.5f, orbCountScaleDown, new Vector3(1f, 1f, 1f), new Func<float, float>(Easing.Linear.easeInOut));
+				_orbCount.scaleFromTo(0.5f, orbCountScaleDown, new Vector3(1f, 1f, 1f), Easing.Linear.easeInOut);
 			}
 			StartCoroutine(HideOrbCount());
 		}
@@ -355,7 +354,7 @@ public class PlatformMenu : PauseMenu
 		{
 			// Offset is width times the clamped fraction minus width: at 0 the overlay sits a full
 			// width off the left edge, at 0.5 half of it shows, at 1 it covers from the left edge.
-			darknessOverlay.pixelsFromLeft(Mathf.RoundToInt((float)darknessOverlay.width * Mathf.Clamp01(value) - (float)darknessOverlay.width));
+			darknessOverlay.pixelsFromLeft(Mathf.RoundToInt(darknessOverlay.width * Mathf.Clamp01(value) - darknessOverlay.width));
 		}
 	}
 
@@ -376,7 +375,7 @@ public class PlatformMenu : PauseMenu
 				for (int i = _attackPillCount; i < value; i++)
 				{
 					UISprite pill = attackPills[i];
-					pill.manager.StartCoroutine(new UIAnimation(pill, 1f / 20f, UIAnimationProperty.Scale, Vector3.zero, Vector3.one, new Func<float, float>(Easing.Bounce.easeIn), false).animate());
+					pill.manager.StartCoroutine(new UIAnimation(pill, 1f / 20f, UIAnimationProperty.Scale, Vector3.zero, Vector3.one, Easing.Bounce.easeIn, false).animate());
 				}
 			}
 			else if (value < _attackPillCount)
@@ -384,7 +383,7 @@ public class PlatformMenu : PauseMenu
 				for (int j = value; j < _attackPillCount; j++)
 				{
 					UISprite pill2 = attackPills[j];
-					UIAnimation shrink = new UIAnimation(pill2, 1f / 20f, UIAnimationProperty.Scale, Vector3.one, Vector3.zero, new Func<float, float>(Easing.Linear.easeInOut), false);
+					UIAnimation shrink = new UIAnimation(pill2, 1f / 20f, UIAnimationProperty.Scale, Vector3.one, Vector3.zero, Easing.Linear.easeInOut, false);
 					pill2.manager.StartCoroutine(shrink.animate());
 				}
 				// Hiding starts only when the meter is fully drained, and HideAttackMeter still
@@ -424,9 +423,9 @@ public class PlatformMenu : PauseMenu
 	{
 		// All pixel sizes in this menu are authored for a 640 pixel tall screen; on a 1280 pixel
 		// screen the factor is 2 and every size doubles.
-		PauseMenu.ScaleFactor = (float)Screen.height / 640f;
+		PauseMenu.ScaleFactor = Screen.height / 640f;
 		darknessOverlay = GetManager.addSprite("darknessWarning.png", 0, 0, 15);
-		darknessOverlay.setSize((float)darknessOverlay.width * PauseMenu.ScaleFactor * darknessWarningHorizontalScale, (float)Screen.height * 1.5f);
+		darknessOverlay.setSize(darknessOverlay.width * PauseMenu.ScaleFactor * darknessWarningHorizontalScale, Screen.height * 1.5f);
 		// The darkness overlay starts fully off the left edge, matching a DarknessOverlay value of
 		// 0.
 		darknessOverlay.pixelsFromLeft(-Mathf.CeilToInt(darknessOverlay.width));
@@ -437,7 +436,7 @@ public class PlatformMenu : PauseMenu
 		UIEdgeOffsets menuButtonOffsets = new UIEdgeOffsets(Mathf.RoundToInt(17f * PauseMenu.ScaleFactor));
 		hurryUp = new UIText("hurry_up_platform", "hurry_up_platform_0.png");
 		_menuBackground = kitManager.addSprite("filler.png", 0, 0, 1);
-		_menuBackground.setSize(274f * PauseMenu.ScaleFactor, (float)Screen.height + 40f * PauseMenu.ScaleFactor);
+		_menuBackground.setSize(274f * PauseMenu.ScaleFactor, Screen.height + 40f * PauseMenu.ScaleFactor);
 		_menuBackground.pixelsFromTopRight(0, 0);
 		_menuBackground.color = Color.black;
 		_pauseButton = BuildMenuButton("pause_play_background.png", _menuBackground.parentUIObject, pauseButtonX, pauseButtonY, pauseButtonOffsets, PauseGame, 1f);
@@ -501,7 +500,7 @@ public class PlatformMenu : PauseMenu
 		_orbCount.pixelsFromBottomLeft(-Mathf.RoundToInt(26f * PauseMenu.ScaleFactor), Mathf.RoundToInt(56f * PauseMenu.ScaleFactor), UIyAnchor.Center, UIxAnchor.Left);
 		// The container starts five icon heights below the bottom, hidden until the first
 		// ShowOrbCount.
-		_orbCountContainer.pixelsFromBottomLeft(-Mathf.RoundToInt((float)_orbIcon.height * 5f), 0);
+		_orbCountContainer.pixelsFromBottomLeft(-Mathf.RoundToInt(_orbIcon.height * 5f), 0);
 		_bigOrbCounterContainer = new UIObject();
 		_bigOrbCounterContainer.parent = _menuBackground.parent;
 		_bigOrbCounterContainer.parentUIObject = _menuBackground.parentUIObject;
@@ -514,7 +513,7 @@ public class PlatformMenu : PauseMenu
 		_bigOrbCount.verticalAlignMode = UITextVerticalAlignMode.Middle;
 		_bigOrbCount.parentUIObject = _bigOrbCounterContainer;
 		_bigOrbCount.pixelsFromBottom(-Mathf.RoundToInt(26f * PauseMenu.ScaleFactor), -Mathf.RoundToInt(48f * PauseMenu.ScaleFactor), UIyAnchor.Center, UIxAnchor.Right);
-		_bigOrbCounterContainer.pixelsFromBottom(-Mathf.RoundToInt((float)_bigOrbIcon.height * 5f));
+		_bigOrbCounterContainer.pixelsFromBottom(-Mathf.RoundToInt(_bigOrbIcon.height * 5f));
 		attackPillsContainer = new UIObject();
 		attackPillsContainer.parent = kitManager.transform;
 		attackPillsContainer.client.name = "Attack pills";
@@ -586,9 +585,9 @@ public class PlatformMenu : PauseMenu
 		_attackMeterShowCount++;
 		foreach (UISprite attackPillBackground in attackPillBackgrounds)
 		{
-			attackPillBackground.manager.StartCoroutine(new UIAnimation(attackPillBackground, 1f / 20f, UIAnimationProperty.Alpha, 0f, 1f, new Func<float, float>(Easing.Linear.easeInOut), false).animate());
+			attackPillBackground.manager.StartCoroutine(new UIAnimation(attackPillBackground, attackMeterFadeInDuration, UIAnimationProperty.Alpha, 0f, 1f, Easing.Linear.easeInOut, false).animate());
 		}
-		attackBar.manager.StartCoroutine(new UIAnimation(attackBar, 1f / 20f, UIAnimationProperty.Alpha, 0f, 1f, new Func<float, float>(Easing.Linear.easeInOut), false).animate());
+		attackBar.manager.StartCoroutine(new UIAnimation(attackBar, attackMeterFadeInDuration, UIAnimationProperty.Alpha, 0f, 1f, Easing.Linear.easeInOut, false).animate());
 	}
 
 	public void AddAttackPill()
@@ -598,7 +597,7 @@ public class PlatformMenu : PauseMenu
 		background.parentUIObject = attackPillsContainer;
 		// Each new background goes one spacing further right, 47 pixels scaled; the third pill
 		// sits at 94 scaled pixels.
-		background.pixelsFromTopLeft(0, Mathf.RoundToInt((float)attackPillBackgrounds.Count * attackPillsSpacing * PauseMenu.ScaleFactor));
+		background.pixelsFromTopLeft(0, Mathf.RoundToInt(attackPillBackgrounds.Count * attackPillsSpacing * PauseMenu.ScaleFactor));
 		background.color = new Color(1f, 1f, 1f, 0f);
 		attackPillBackgrounds.AddLast(background);
 		UISprite pill = kitManager.addSprite("attackPill_Full.png", 0, 0, 1);
@@ -626,9 +625,9 @@ public class PlatformMenu : PauseMenu
 			// The copy is centred on the pill first, then moved to the container so it keeps that
 			// spot yet does not inherit the pill's scale, which may be zero.
 			explodingPill.parentUIObject = attackPillsContainer;
-			explodingPill.scaleTo(1f, explodingPillScale, new Func<float, float>(Easing.Quartic.easeOut));
+			explodingPill.scaleTo(explodingPillDuration, explodingPillScale, Easing.Quartic.easeOut);
 			// Each exploding copy removes itself once its one second fade ends.
-			explodingPill.alphaTo(1f, 0f, new Func<float, float>(Easing.Linear.easeInOut)).onComplete = delegate
+			explodingPill.alphaTo(explodingPillDuration, 0f, Easing.Linear.easeInOut).onComplete = delegate
 			{
 				explodingPill.destroy();
 			};
@@ -771,8 +770,8 @@ public class PlatformMenu : PauseMenu
 		collected.hidden = false;
 		// The collected icon flies from the start position to its own spot while growing, and the
 		// uncollected icon is hidden only when the growth ends.
-		collected.positionFromTo(0.5f, startPosition, collected.localPosition, new Func<float, float>(Easing.Linear.easeInOut));
-		UIAnimation grow = collected.scaleFromTo(0.5f, Vector3.zero, new Vector3(1f, 1f, 1f), new Func<float, float>(Easing.Linear.easeInOut));
+		collected.positionFromTo(0.5f, startPosition, collected.localPosition, Easing.Linear.easeInOut);
+		UIAnimation grow = collected.scaleFromTo(0.5f, Vector3.zero, new Vector3(1f, 1f, 1f), Easing.Linear.easeInOut);
 		grow.onComplete = delegate
 		{
 			uncollected.hidden = true;
@@ -804,19 +803,19 @@ public class PlatformMenu : PauseMenu
 		CleanupForEnd();
 		StartCoroutine(GenerateOrbBackings());
 		UISprite right = kitManager.addSprite("darknessWarning.png", 0, 0, 4);
-		right.setSize((float)Screen.width * 0.5f, (float)(Screen.height * 2));
+		right.setSize(Screen.width * 0.5f, Screen.height * 2);
 		right.positionFromRight(END_GRADIENT_OFFSET);
 		right.centerize();
 		right.eulerAngles = new Vector3(0f, 180f, 0f);
-		right.alphaFrom(0.5f, 0f, new Func<float, float>(Easing.Linear.easeInOut));
+		right.alphaFrom(0.5f, 0f, Easing.Linear.easeInOut);
 		UISprite left = kitManager.addSprite("darknessWarning.png", 0, 0, 4);
-		left.setSize((float)Screen.width * 0.5f, (float)(Screen.height * 2));
+		left.setSize(Screen.width * 0.5f, Screen.height * 2);
 		left.positionFromLeft(END_GRADIENT_OFFSET);
-		left.alphaFrom(0.5f, 0f, new Func<float, float>(Easing.Linear.easeInOut));
+		left.alphaFrom(0.5f, 0f, Easing.Linear.easeInOut);
 		List<UISprite> otherSprites = new List<UISprite>();
 		otherSprites.Add(BuildBottomBar(kitManager));
 		otherSprites.Add(PauseMenu.BuildEndOrbIcon(kitManager, END_MENU_ORB_ICON_POSITION.x, END_MENU_ORB_ICON_POSITION.y));
-		PauseMenu.EndMenuIconButton crowmartButton = BuildEndCrowmartButton(0.4f, 0.2f, PauseMenu.WIN_MENU_GREY);
+		PauseMenu.EndMenuIconButton crowmartButton = BuildEndCrowmartButton(END_RIGHT_COLUMN_X, END_CROWMART_Y, PauseMenu.WIN_MENU_GREY);
 		crowmartButton.icon.SetAlpha(0f);
 		UISprite crowmartIcon = BuildMenuSprite("crowmart.png", crowmartButton.backing, 0, 0, -6);
 		crowmartIcon.positionCenter();
@@ -826,7 +825,7 @@ public class PlatformMenu : PauseMenu
 		bottomBarButtons.Add(BuildEndMenuButton("level_select.png", LoadMainMenu));
 		bottomBarButtons.Add(BuildEndMenuButton("replay.png", ReloadLevel));
 		UIButton nextButton = BuildEndMenuButton("next_level.png", PauseMenu.LoadNextLevel);
-		BouncingSprite nextPulse = new BouncingSprite(nextButton, 1f, PauseMenu.PULSE_SECONDARY);
+		BouncingSprite nextPulse = new BouncingSprite(nextButton, pulseDuration, PauseMenu.PULSE_SECONDARY);
 		nextButton.onTouchDown += delegate
 		{
 			nextPulse.Stop();
@@ -834,13 +833,12 @@ public class PlatformMenu : PauseMenu
 		bottomBarButtons.Add(nextButton);
 		if (Everyplay.IsSupported())
 		{
-			otherSprites.Add(BuildEndEveryplayButton(-0.4f, -0.3f, PauseMenu.WIN_MENU_GREY, hurryUp, baseTextScale, orbText).backing);
+			otherSprites.Add(BuildEndEveryplayButton(END_SHARE_X, END_SHARE_TOP, PauseMenu.WIN_MENU_GREY, hurryUp, baseTextScale, orbText).backing);
 		}
 		// points is the live progress, read after the level ended, while originalProgress holds
 		// the state from load; both are needed to find points first earned on this run.
-		PlatformProgress points = null;
-		points = (PlatformProgress)GameProgress.instance[Application.loadedLevelName].detail;
-		Vector2 babyPosition = new Vector2(-0.175f, 0.05f);
+		PlatformProgress points = (PlatformProgress)GameProgress.instance[Application.loadedLevelName].detail;
+		Vector2 babyPosition = new Vector2(END_LEFT_ITEM_X, WIN_POINTS_Y);
 		string babySound = "BabyPoint";
 		UIButton babyCollected = null;
 		if (points.animalCollected)
@@ -860,7 +858,7 @@ public class PlatformMenu : PauseMenu
 				babyCollected.hidden = true;
 			}
 		}
-		Vector2 orbsPosition = new Vector2(0f, 0.05f);
+		Vector2 orbsPosition = new Vector2(END_CENTER_X, WIN_POINTS_Y);
 		string orbsSound = "OrbPoint";
 		UIButton orbsCollected = null;
 		if (points.allOrbsCollected)
@@ -878,7 +876,7 @@ public class PlatformMenu : PauseMenu
 				orbsCollected.hidden = true;
 			}
 		}
-		Vector2 heartsPosition = new Vector2(0.175f, 0.05f);
+		Vector2 heartsPosition = new Vector2(END_RIGHT_ITEM_X, WIN_POINTS_Y);
 		string heartsSound = "HeartPoint";
 		UIButton heartsCollected = null;
 		if (points.didntLoseHeart)
@@ -902,8 +900,8 @@ public class PlatformMenu : PauseMenu
 		foreach (UISprite sprite in otherSprites)
 		{
 			sprite.autoRefreshPositionOnScaling = false;
-			sprite.scaleFrom(0.5f, Utility.SCALE_ZERO_2D, new Func<float, float>(Easing.Bounce.easeInOut));
-			sprite.positionFrom(0.5f, screenCenter, new Func<float, float>(Easing.Bounce.easeInOut));
+			sprite.scaleFrom(0.5f, Utility.SCALE_ZERO_2D, Easing.Bounce.easeInOut);
+			sprite.positionFrom(0.5f, screenCenter, Easing.Bounce.easeInOut);
 		}
 		int index = 0;
 		foreach (UIButton button in bottomBarButtons)
@@ -911,23 +909,23 @@ public class PlatformMenu : PauseMenu
 			// Buttons are spread evenly over 0.86 of the width starting at -0.43; with three
 			// buttons the spacing is 0.43, giving -0.43, 0 and 0.43. A single button would divide
 			// by zero.
-			float spacing = END_BAR_MAX_X / (float)(bottomBarButtons.Count - 1);
-			button.positionFromBottom(END_BAR_Y, spacing * (float)index++ - 0.43f, UIyAnchor.Center, UIxAnchor.Center);
+			float spacing = END_BAR_MAX_X / (bottomBarButtons.Count - 1);
+			button.positionFromBottom(END_BAR_Y, spacing * index++ - 0.43f, UIyAnchor.Center, UIxAnchor.Center);
 			button.centerize();
-			button.scaleFrom(0.5f, Vector3.zero, new Func<float, float>(Easing.Bounce.easeOut));
-			button.positionFrom(0.5f, screenCenter, new Func<float, float>(Easing.Bounce.easeOut));
+			button.scaleFrom(0.5f, Vector3.zero, Easing.Bounce.easeOut);
+			button.positionFrom(0.5f, screenCenter, Easing.Bounce.easeOut);
 		}
-		orbText.scaleFrom(0.5f, Vector3.zero, new Func<float, float>(Easing.Bounce.easeInOut));
-		orbText.positionFrom(0.5f, screenCenter, new Func<float, float>(Easing.Bounce.easeInOut));
+		orbText.scaleFrom(0.5f, Vector3.zero, Easing.Bounce.easeInOut);
+		orbText.positionFrom(0.5f, screenCenter, Easing.Bounce.easeInOut);
 		UITextInstance popupText = BuildEndPopupText("win!", END_MENU_LEVEL_NAME_POSITION.y);
-		popupText.positionFrom(0.5f, screenCenter, new Func<float, float>(Easing.Bounce.easeOut));
-		yield return StartCoroutine(popupText.scaleFrom(0.5f, Vector3.zero, new Func<float, float>(Easing.Bounce.easeOut)).runningChain());
+		popupText.positionFrom(0.5f, screenCenter, Easing.Bounce.easeOut);
+		yield return StartCoroutine(popupText.scaleFrom(0.5f, Vector3.zero, Easing.Bounce.easeOut).runningChain());
 		nextPulse.Pulse();
 		yield return new WaitForSeconds(0.5f);
-		popupText.alphaTo(0.5f, 0f, new Func<float, float>(Easing.Linear.easeInOut));
+		popupText.alphaTo(0.5f, 0f, Easing.Linear.easeInOut);
 		StartCoroutine(AnimateFadeTo(crowmartIcon, crowmartButton.icon, 1f, 0.5f));
 		UITextInstance levelName = BuildEndLevelName();
-		levelName.alphaFrom(0.5f, 0f, new Func<float, float>(Easing.Linear.easeInOut));
+		levelName.alphaFrom(0.5f, 0f, Easing.Linear.easeInOut);
 		StartCoroutine(AnimateEndMenuOrbChange(hurryUp, orbText));
 		// Each newly earned point animates in turn, since each yield waits for the one before it.
 		if (babyUncollected != null && babyCollected != null)
@@ -950,7 +948,7 @@ public class PlatformMenu : PauseMenu
 		List<UISprite> otherSprites = new List<UISprite>();
 		otherSprites.Add(BuildBottomBar(kitManager));
 		otherSprites.Add(PauseMenu.BuildEndOrbIcon(kitManager, END_MENU_ORB_ICON_POSITION.x, END_MENU_ORB_ICON_POSITION.y));
-		PauseMenu.EndMenuIconButton crowmartButton = BuildEndCrowmartButton(0.4f, 0.2f, PauseMenu.DEATH_MENU_GREY);
+		PauseMenu.EndMenuIconButton crowmartButton = BuildEndCrowmartButton(END_RIGHT_COLUMN_X, END_CROWMART_Y, PauseMenu.DEATH_MENU_GREY);
 		crowmartButton.icon.SetAlpha(0f);
 		otherSprites.Add(crowmartButton.backing);
 		otherSprites.Add(crowmartButton.icon);
@@ -962,7 +960,7 @@ public class PlatformMenu : PauseMenu
 		List<UIButton> bottomBarButtons = new List<UIButton>();
 		bottomBarButtons.Add(BuildEndMenuButton("level_select.png", LoadMainMenu));
 		UIButton replayButton = BuildEndMenuButton("replay.png", ReloadLevel);
-		BouncingSprite replayPulse = new BouncingSprite(replayButton, 1f, PauseMenu.PULSE_SECONDARY);
+		BouncingSprite replayPulse = new BouncingSprite(replayButton, pulseDuration, PauseMenu.PULSE_SECONDARY);
 		replayButton.onTouchDown += delegate
 		{
 			replayPulse.Stop();
@@ -979,12 +977,12 @@ public class PlatformMenu : PauseMenu
 		bottomBarButtons.Add(nextButton);
 		if (Everyplay.IsSupported())
 		{
-			PauseMenu.EndMenuComplexButton everyplayButton = BuildEndEveryplayButton(-0.4f, -0.3f, PauseMenu.DEATH_MENU_GREY, hurryUp, baseTextScale, orbText);
+			PauseMenu.EndMenuComplexButton everyplayButton = BuildEndEveryplayButton(END_SHARE_X, END_SHARE_TOP, PauseMenu.DEATH_MENU_GREY, hurryUp, baseTextScale, orbText);
 			otherSprites.AddRange(everyplayButton.Sprites);
 			otherTexts.Add(everyplayButton.caption);
 		}
 		PurchasableItem heartItem = PurchasableData.instance["TempHeart"];
-		PauseMenu.EndMenuComplexButton heartButton = BuildEndMenuComplexButton(-0.175f, 0.2f, PauseMenu.DEATH_MENU_GREY, "assist_heart.png", hurryUp, baseTextScale, heartItem.cost.ToString(), delegate
+		PauseMenu.EndMenuComplexButton heartButton = BuildEndMenuComplexButton(END_LEFT_ITEM_X, DEATH_MART_Y, PauseMenu.DEATH_MENU_GREY, "assist_heart.png", hurryUp, baseTextScale, heartItem.cost.ToString(), delegate
 		{
 			PurchaseUtil.MakePurchase(heartItem.id, delegate
 			{
@@ -997,7 +995,7 @@ public class PlatformMenu : PauseMenu
 		otherSprites.AddRange(heartButton.Sprites);
 		otherTexts.Add(heartButton.caption);
 		PurchasableItem startItem = PurchasableData.instance["HeadStart"];
-		PauseMenu.EndMenuComplexButton startButton = BuildEndMenuComplexButton(0f, 0.2f, PauseMenu.DEATH_MENU_GREY, "assist_darkness.png", hurryUp, baseTextScale, startItem.cost.ToString(), delegate
+		PauseMenu.EndMenuComplexButton startButton = BuildEndMenuComplexButton(END_CENTER_X, DEATH_MART_Y, PauseMenu.DEATH_MENU_GREY, "assist_darkness.png", hurryUp, baseTextScale, startItem.cost.ToString(), delegate
 		{
 			PurchaseUtil.MakePurchase(startItem.id, delegate
 			{
@@ -1013,7 +1011,7 @@ public class PlatformMenu : PauseMenu
 		bool skippable = LevelManager.instance.Contains(Application.loadedLevelName) && LevelManager.instance[Application.loadedLevelName].skippable && !GameProgress.instance[Application.loadedLevelName].completed;
 		PurchasableItem skipItem = PurchasableData.instance["LevelSkip"];
 		PauseMenu.EndMenuComplexButton skipButton = null;
-		skipButton = BuildEndMenuComplexButton(0.175f, 0.2f, PauseMenu.DEATH_MENU_GREY, "next_level.png", hurryUp, baseTextScale, skipItem.cost.ToString(), delegate
+		skipButton = BuildEndMenuComplexButton(END_RIGHT_ITEM_X, DEATH_MART_Y, PauseMenu.DEATH_MENU_GREY, "next_level.png", hurryUp, baseTextScale, skipItem.cost.ToString(), delegate
 		{
 			if (skippable)
 			{
@@ -1026,7 +1024,7 @@ public class PlatformMenu : PauseMenu
 					GameProgress.instance[Application.loadedLevelName].completed = true;
 					nextButton.disabled = false;
 					nextButton.color = Utility.UI_ENABLED_COLOR;
-					BouncingSprite nextPulse = new BouncingSprite(nextButton, 1f, PauseMenu.PULSE_SECONDARY);
+					BouncingSprite nextPulse = new BouncingSprite(nextButton, pulseDuration, PauseMenu.PULSE_SECONDARY);
 					nextButton.onTouchDown += delegate
 					{
 						nextPulse.Stop();
@@ -1048,31 +1046,31 @@ public class PlatformMenu : PauseMenu
 		}
 		foreach (UISprite sprite in otherSprites)
 		{
-			sprite.alphaFrom(0.5f, 0f, new Func<float, float>(Easing.Linear.easeInOut));
+			sprite.alphaFrom(0.5f, 0f, Easing.Linear.easeInOut);
 		}
 		int index = 0;
 		foreach (UIButton button in bottomBarButtons)
 		{
-			float spacing = END_BAR_MAX_X / (float)(bottomBarButtons.Count - 1);
-			button.positionFromBottom(END_BAR_Y, spacing * (float)index++ - 0.43f, UIyAnchor.Center, UIxAnchor.Center);
+			float spacing = END_BAR_MAX_X / (bottomBarButtons.Count - 1);
+			button.positionFromBottom(END_BAR_Y, spacing * index++ - 0.43f, UIyAnchor.Center, UIxAnchor.Center);
 			button.centerize();
-			button.alphaFrom(0.5f, 0f, new Func<float, float>(Easing.Linear.easeInOut));
+			button.alphaFrom(0.5f, 0f, Easing.Linear.easeInOut);
 		}
 		foreach (UITextInstance label in otherTexts)
 		{
-			label.alphaFrom(0.5f, 0f, new Func<float, float>(Easing.Linear.easeInOut));
+			label.alphaFrom(0.5f, 0f, Easing.Linear.easeInOut);
 		}
 		// The whoops text sits halfway between the level name and the death tip, at y -0.15.
 		UITextInstance popText = BuildEndPopupText("whoops!", (END_MENU_LEVEL_NAME_POSITION.y + DEATH_MENU_TIP_POSITION.y) / 2f);
-		yield return StartCoroutine(popText.alphaFrom(0.5f, 0f, new Func<float, float>(Easing.Linear.easeInOut)).runningChain());
+		yield return StartCoroutine(popText.alphaFrom(0.5f, 0f, Easing.Linear.easeInOut).runningChain());
 		replayPulse.Pulse();
 		yield return new WaitForSeconds(0.5f);
-		popText.alphaTo(0.5f, 0f, new Func<float, float>(Easing.Linear.easeInOut));
+		popText.alphaTo(0.5f, 0f, Easing.Linear.easeInOut);
 		StartCoroutine(AnimateFadeTo(crowmartIcon, crowmartButton.icon, 1f, 0.5f));
 		UITextInstance levelName = BuildEndLevelName();
-		levelName.alphaFrom(0.5f, 0f, new Func<float, float>(Easing.Linear.easeOut));
+		levelName.alphaFrom(0.5f, 0f, Easing.Linear.easeOut);
 		UITextInstance deathTip = BuildDeathTip(hurryUp);
-		deathTip.alphaFrom(0.5f, 0f, new Func<float, float>(Easing.Linear.easeInOut));
+		deathTip.alphaFrom(0.5f, 0f, Easing.Linear.easeInOut);
 	}
 
 	protected override void ShowControls()
@@ -1109,8 +1107,8 @@ public class PlatformMenu : PauseMenu
 			controlsFont.wrapMode = UITextLineWrapMode.MinimumLength;
 			controlsFont.lineWrapWidth = 500f * PauseMenu.ScaleFactor;
 			controlsPopupBackgroud = controlsPopupToolkit.addSprite("controls_background.png", 0, 0);
-			controlsPopupBackgroud.setSize(controlsPopupBackgroud.width * PauseMenu.ScaleFactor, (float)controlsPopupBackgroud.height * PauseMenu.ScaleFactor * 1.2f);
-			controlsPopupBackgroud.pixelsFromCenter(Mathf.RoundToInt(-40f * PauseMenu.ScaleFactor), Mathf.RoundToInt(-130f * PauseMenu.ScaleFactor));
+			controlsPopupBackgroud.setSize(controlsPopupBackgroud.width * PauseMenu.ScaleFactor, controlsPopupBackgroud.height * PauseMenu.ScaleFactor * 1.2f);
+			controlsPopupBackgroud.pixelsFromCenter(Mathf.RoundToInt(controlsPopupY * PauseMenu.ScaleFactor), Mathf.RoundToInt(controlsPopupX * PauseMenu.ScaleFactor));
 			popupBackgroundHeight = controlsPopupBackgroud.height;
 			popups = new Dictionary<UIButton, UIButton>();
 			popupsText = new Dictionary<UIButton, UITextInstance>();
@@ -1174,7 +1172,7 @@ public class PlatformMenu : PauseMenu
 		UISprite node = controlsPopupToolkit.addSprite("Controls_ButtonBacking_Locked.png", 0, 0, -1);
 		node.setSize(node.width * PauseMenu.ScaleFactor, node.height * PauseMenu.ScaleFactor);
 		node.parentUIObject = controlsPopupBackgroud;
-		node.pixelsFromCenter(Mathf.RoundToInt((float)y * PauseMenu.ScaleFactor), Mathf.RoundToInt((float)x * PauseMenu.ScaleFactor));
+		node.pixelsFromCenter(Mathf.RoundToInt(y * PauseMenu.ScaleFactor), Mathf.RoundToInt(x * PauseMenu.ScaleFactor));
 		lockedControls.AddLast(node);
 	}
 
@@ -1183,13 +1181,13 @@ public class PlatformMenu : PauseMenu
 		UIButton newButton = UIButton.create(controlsPopupToolkit, controlsPopupBacking, controlsPopupBacking, 0, 0, -1);
 		newButton.setSize(newButton.width * PauseMenu.ScaleFactor, newButton.height * PauseMenu.ScaleFactor);
 		newButton.parentUIObject = controlsPopupBackgroud;
-		newButton.pixelsFromCenter(Mathf.RoundToInt((float)y * PauseMenu.ScaleFactor), Mathf.RoundToInt((float)x * PauseMenu.ScaleFactor));
+		newButton.pixelsFromCenter(Mathf.RoundToInt(y * PauseMenu.ScaleFactor), Mathf.RoundToInt(x * PauseMenu.ScaleFactor));
 		newButton.normalTouchOffsets = new UIEdgeOffsets(Mathf.RoundToInt(15f * PauseMenu.ScaleFactor));
 		// These margins are half the size the button loses when scaled by buttonPressScaleFactor;
 		// they are added to the highlighted touch area so the pressed button keeps the same hit
 		// box.
-		int top = Mathf.RoundToInt(((float)newButton.height - (float)newButton.height * buttonPressScaleFactor) / 2f);
-		int right = Mathf.RoundToInt(((float)newButton.width - (float)newButton.width * buttonPressScaleFactor) / 2f);
+		int top = Mathf.RoundToInt((newButton.height - newButton.height * buttonPressScaleFactor) / 2f);
+		int right = Mathf.RoundToInt((newButton.width - newButton.width * buttonPressScaleFactor) / 2f);
 		newButton.highlightedTouchOffsets = new UIEdgeOffsets(newButton.normalTouchOffsets.top + top, newButton.normalTouchOffsets.left + right, newButton.normalTouchOffsets.bottom + top, newButton.normalTouchOffsets.right + right);
 		PauseMenu.BuildPressActions(newButton, sound, delegate
 		{
@@ -1211,7 +1209,7 @@ public class PlatformMenu : PauseMenu
 		label.verticalAlignMode = UITextVerticalAlignMode.Top;
 		label.parentUIObject = controlsPopupBackgroud;
 		label.pixelsFromBottom(Mathf.RoundToInt(-20f * PauseMenu.ScaleFactor));
-		label.pixelsFromCenter(Mathf.RoundToInt((float)(y + 50) * PauseMenu.ScaleFactor), Mathf.RoundToInt((float)x * PauseMenu.ScaleFactor), UIyAnchor.Top, UIxAnchor.Center);
+		label.pixelsFromCenter(Mathf.RoundToInt((y + 50) * PauseMenu.ScaleFactor), Mathf.RoundToInt(x * PauseMenu.ScaleFactor), UIyAnchor.Top, UIxAnchor.Center);
 		controlsLabels.AddLast(label);
 		return newButton;
 	}
@@ -1231,7 +1229,7 @@ public class PlatformMenu : PauseMenu
 		};
 		// The touch area reaches up by the gap between the background height and the popup's
 		// height, so a tap anywhere over the background closes the popup.
-		UIEdgeOffsets touchOffsets = new UIEdgeOffsets(Mathf.RoundToInt(popupBackgroundHeight - (float)newPopup.height), 0, 0, 0);
+		UIEdgeOffsets touchOffsets = new UIEdgeOffsets(Mathf.RoundToInt(popupBackgroundHeight - newPopup.height), 0, 0, 0);
 		newPopup.normalTouchOffsets = touchOffsets;
 		newPopup.highlightedTouchOffsets = touchOffsets;
 		popups.Add(controlsButton, newPopup);
@@ -1331,7 +1329,7 @@ public class PlatformMenu : PauseMenu
 		ScreenRotationManager.AutoRotateLandscape();
 		// The menu slides to the screen width minus its own width, plus 10 scaled pixels left
 		// hidden past the edge.
-		UIAnimation slideIn = new UIAnimation(_menuBackground, 0.25f, UIAnimationProperty.Position, _menuBackground.position, new Vector3((float)Screen.width - (_menuBackground.width - 10f * PauseMenu.ScaleFactor), _menuBackground.position.y, _menuBackground.position.z), new Func<float, float>(Easing.Linear.easeInOut), false);
+		UIAnimation slideIn = new UIAnimation(_menuBackground, 0.25f, UIAnimationProperty.Position, _menuBackground.position, new Vector3(Screen.width - (_menuBackground.width - 10f * PauseMenu.ScaleFactor), _menuBackground.position.y, _menuBackground.position.z), Easing.Linear.easeInOut, false);
 		_playSprite.parentUIObject = _menuBackground;
 		slideIn.onComplete += delegate
 		{
@@ -1347,7 +1345,7 @@ public class PlatformMenu : PauseMenu
 		ScreenRotationManager.Lock();
 		_controls.enabled = priorControlsEnabled;
 		// The menu jumps at once to a full width past the right edge, without a slide back.
-		_menuBackground.pixelsFromRight(Mathf.RoundToInt(0f - _menuBackground.width));
+		_menuBackground.pixelsFromRight(Mathf.RoundToInt(-_menuBackground.width));
 		StartCoroutine(HideOrbCount());
 		StartCoroutine(HideBigOrbCounter());
 	}
@@ -1358,13 +1356,13 @@ public class PlatformMenu : PauseMenu
 		// older tip's timer never hides a newer tip's text.
 		int count = ++tipCount;
 		tipLabel.text = text;
-		tipLabel.manager.StartCoroutine(new UIAnimation(tipLabel, 1f / 20f, UIAnimationProperty.Alpha, tipLabel.color.a, 1f, new Func<float, float>(Easing.Linear.easeInOut), false).animate());
+		tipLabel.manager.StartCoroutine(new UIAnimation(tipLabel, 1f / 20f, UIAnimationProperty.Alpha, tipLabel.color.a, 1f, Easing.Linear.easeInOut, false).animate());
 		yield return new WaitForSeconds(duration);
 		// Without this check a short tip followed by a longer one would be cut off when the first
 		// tip's duration ran out.
 		if (count == tipCount)
 		{
-			tipLabel.manager.StartCoroutine(new UIAnimation(tipLabel, 1f, UIAnimationProperty.Alpha, tipLabel.color.a, 0f, new Func<float, float>(Easing.Linear.easeInOut), false).animate());
+			tipLabel.manager.StartCoroutine(new UIAnimation(tipLabel, 1f, UIAnimationProperty.Alpha, tipLabel.color.a, 0f, Easing.Linear.easeInOut, false).animate());
 		}
 	}
 
@@ -1398,7 +1396,7 @@ public class PlatformMenu : PauseMenu
 		UISprite sprite = manager.addSprite(spriteName, 0, 0);
 		sprite.setSize(sprite.width * PauseMenu.ScaleFactor, sprite.height * PauseMenu.ScaleFactor);
 		sprite.parentUIObject = container;
-		sprite.pixelsFromTopRight(Mathf.RoundToInt((float)y * PauseMenu.ScaleFactor), Mathf.RoundToInt((float)pointIcon * PauseMenu.ScaleFactor), UIyAnchor.Center, UIxAnchor.Center);
+		sprite.pixelsFromTopRight(Mathf.RoundToInt(y * PauseMenu.ScaleFactor), Mathf.RoundToInt(pointIcon * PauseMenu.ScaleFactor), UIyAnchor.Center, UIxAnchor.Center);
 		return sprite;
 	}
 
@@ -1408,7 +1406,7 @@ public class PlatformMenu : PauseMenu
 		label.parentUIObject = container;
 		label.alignMode = UITextAlignMode.Center;
 		label.verticalAlignMode = UITextVerticalAlignMode.Middle;
-		label.pixelsFromTopRight(Mathf.RoundToInt((float)y * PauseMenu.ScaleFactor), Mathf.RoundToInt((float)pointText * PauseMenu.ScaleFactor), UIyAnchor.Center, UIxAnchor.Center);
+		label.pixelsFromTopRight(Mathf.RoundToInt(y * PauseMenu.ScaleFactor), Mathf.RoundToInt(pointText * PauseMenu.ScaleFactor), UIyAnchor.Center, UIxAnchor.Center);
 		return label;
 	}
 
@@ -1427,8 +1425,8 @@ public class PlatformMenu : PauseMenu
 	{
 		UITextInstance label = font.addTextInstance(text, 0f, 0f, scale * baseTextScale * PauseMenu.ScaleFactor, Mathf.RoundToInt(position.z), Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
 		label.pixelsFromCenter(Mathf.RoundToInt(position.y * PauseMenu.ScaleFactor), Mathf.RoundToInt(position.x * PauseMenu.ScaleFactor));
-		label.manager.StartCoroutine(new UIAnimation(label, 0.5f, UIAnimationProperty.Scale, Vector3.zero, Vector3.one, new Func<float, float>(Easing.Bounce.easeOut), false).animate());
-		label.manager.StartCoroutine(new UIAnimation(label, 0.5f, UIAnimationProperty.Position, new Vector3(Screen.width / 2, Screen.height / -2, label.localPosition.z), label.localPosition, new Func<float, float>(Easing.Bounce.easeOut), false).animate());
+		label.manager.StartCoroutine(new UIAnimation(label, 0.5f, UIAnimationProperty.Scale, Vector3.zero, Vector3.one, Easing.Bounce.easeOut, false).animate());
+		label.manager.StartCoroutine(new UIAnimation(label, 0.5f, UIAnimationProperty.Position, new Vector3(Screen.width / 2, Screen.height / -2, label.localPosition.z), label.localPosition, Easing.Bounce.easeOut, false).animate());
 		return label;
 	}
 
@@ -1482,7 +1480,7 @@ public class PlatformMenu : PauseMenu
 		{
 			// The target y is below the bottom of the screen by the icon's offset plus twice its
 			// height, so the whole container slides fully out of view.
-			_orbCountHideAnim = new UIAnimation(_orbCountContainer, 0.5f, UIAnimationProperty.Position, _orbCountContainer.localPosition, new Vector3(_orbCountContainer.localPosition.x, (float)(-Screen.height) - _orbIcon.localPosition.y - (float)_orbIcon.height * 2f, _orbCountContainer.localPosition.z), new Func<float, float>(Easing.Linear.easeInOut), false);
+			_orbCountHideAnim = new UIAnimation(_orbCountContainer, orbCountHideDuration, UIAnimationProperty.Position, _orbCountContainer.localPosition, new Vector3(_orbCountContainer.localPosition.x, -Screen.height - _orbIcon.localPosition.y - _orbIcon.height * 2f, _orbCountContainer.localPosition.z), Easing.Linear.easeInOut, false);
 			_orbCount.manager.StartCoroutine(_orbCountHideAnim.animate());
 		}
 	}
@@ -1492,11 +1490,11 @@ public class PlatformMenu : PauseMenu
 		UITextInstance headerLabel = BuildPopupText(font, header, 1.6f, new Vector3(0f, -210f, 5f));
 		UITextInstance footerLabel = BuildPopupText(font, footer, 2.5f, new Vector3(0f, 110f, 5f));
 		yield return PopupText(ability);
-		headerLabel.alphaTo(0.5f, 0f, new Func<float, float>(Easing.Linear.easeInOut)).onComplete = delegate
+		headerLabel.alphaTo(0.5f, 0f, Easing.Linear.easeInOut).onComplete = delegate
 		{
 			headerLabel.destroy();
 		};
-		footerLabel.alphaTo(0.5f, 0f, new Func<float, float>(Easing.Linear.easeInOut)).onComplete = delegate
+		footerLabel.alphaTo(0.5f, 0f, Easing.Linear.easeInOut).onComplete = delegate
 		{
 			footerLabel.destroy();
 		};
@@ -1529,7 +1527,7 @@ public class PlatformMenu : PauseMenu
 			yield return null;
 		}
 		dismissButton.destroy();
-		popupLabel.alphaTo(0.5f, 0f, new Func<float, float>(Easing.Linear.easeInOut)).onComplete = delegate
+		popupLabel.alphaTo(0.5f, 0f, Easing.Linear.easeInOut).onComplete = delegate
 		{
 			popupLabel.destroy();
 		};
@@ -1547,7 +1545,7 @@ public class PlatformMenu : PauseMenu
 		}
 		if (count == _bigOrbCounterUpdateCount)
 		{
-			_bigOrbCounterHideAnim = new UIAnimation(_bigOrbCounterContainer, 0.5f, UIAnimationProperty.Position, _bigOrbCounterContainer.localPosition, new Vector3(_bigOrbCounterContainer.localPosition.x, (float)(-Screen.height) - _bigOrbIcon.localPosition.y - (float)_bigOrbIcon.height, _bigOrbCounterContainer.localPosition.z), new Func<float, float>(Easing.Linear.easeInOut), false);
+			_bigOrbCounterHideAnim = new UIAnimation(_bigOrbCounterContainer, orbCountHideDuration, UIAnimationProperty.Position, _bigOrbCounterContainer.localPosition, new Vector3(_bigOrbCounterContainer.localPosition.x, -Screen.height - _bigOrbIcon.localPosition.y - _bigOrbIcon.height, _bigOrbCounterContainer.localPosition.z), Easing.Linear.easeInOut, false);
 			_bigOrbCount.manager.StartCoroutine(_bigOrbCounterHideAnim.animate());
 		}
 	}
@@ -1557,14 +1555,14 @@ public class PlatformMenu : PauseMenu
 		// The meter hides only if ShowAttackMeter was not called again during the 2 second delay;
 		// a refill in that window keeps it visible.
 		int count = _attackMeterShowCount;
-		yield return new WaitForSeconds(2f);
+		yield return new WaitForSeconds(attackMeterHideDelay);
 		if (count == _attackMeterShowCount)
 		{
 			foreach (UISprite attackPillBackground in attackPillBackgrounds)
 			{
-				attackPillBackground.manager.StartCoroutine(new UIAnimation(attackPillBackground, 1f / 4f, UIAnimationProperty.Alpha, 1f, 0f, new Func<float, float>(Easing.Linear.easeInOut), false).animate());
+				attackPillBackground.manager.StartCoroutine(new UIAnimation(attackPillBackground, attackMeterFadeOutDuration, UIAnimationProperty.Alpha, 1f, 0f, Easing.Linear.easeInOut, false).animate());
 			}
-			attackBar.manager.StartCoroutine(new UIAnimation(attackBar, 1f / 4f, UIAnimationProperty.Alpha, 1f, 0f, new Func<float, float>(Easing.Linear.easeInOut), false).animate());
+			attackBar.manager.StartCoroutine(new UIAnimation(attackBar, attackMeterFadeOutDuration, UIAnimationProperty.Alpha, 1f, 0f, Easing.Linear.easeInOut, false).animate());
 		}
 	}
 
@@ -1580,7 +1578,7 @@ public class PlatformMenu : PauseMenu
 			float randomScale = UnityEngine.Random.Range(0.7f, 2f);
 			orbSprite.setSize(orbSprite.width * PauseMenu.ScaleFactor * randomScale, orbSprite.height * PauseMenu.ScaleFactor * randomScale);
 			orbSprite.positionFromCenter(UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(-0.5f, 0.5f), UIyAnchor.Center, UIxAnchor.Center);
-			orbSprite.alphaFromTo(initialDelay, 0f, 1f, new Func<float, float>(Easing.Linear.easeInOut));
+			orbSprite.alphaFromTo(initialDelay, 0f, 1f, Easing.Linear.easeInOut);
 			orbSprites.AddLast(orbSprite);
 		}
 		yield return new WaitForSeconds(initialDelay);
@@ -1652,9 +1650,9 @@ public class PlatformMenu : PauseMenu
 		{
 			if (pulse)
 			{
-				animation = new UIAnimation(sprite, duration, UIAnimationProperty.Scale, pulseSize, originalSize, new Func<float, float>(Easing.Bounce.easeOut), false);
+				animation = new UIAnimation(sprite, duration, UIAnimationProperty.Scale, pulseSize, originalSize, Easing.Bounce.easeOut, false);
 				animation.onComplete = InternalPulse;
-				((MonoBehaviour)sprite.client.GetComponent<UIElement>()).StartCoroutine(animation.animate());
+				sprite.client.GetComponent<UIElement>().StartCoroutine(animation.animate());
 			}
 		}
 	}
