@@ -181,7 +181,7 @@ public class FallingGUI : PauseMenu
 		this._boosterSprite = UI.firstToolkit.addSprite("clock_Effect.png", 0, 0, controlsPopupY);
 		// Scales the booster sprite uniformly so its height fills the screen, for example a 320
 		// pixel tall image on a 640 pixel screen gets ratio 2.
-		float ratio = Screen.height / (float)this._boosterSprite.height;
+		float ratio = Screen.height / this._boosterSprite.height;
 		this._boosterSprite.setSize(this._boosterSprite.width * ratio, this._boosterSprite.height * ratio);
 		this._boosterSprite.positionCenter();
 		Color spriteColor = this._boosterSprite.color;

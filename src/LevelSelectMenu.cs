@@ -510,7 +510,7 @@ public class LevelSelectMenu : MenuBase
 			
 			UISprite pageParent = pageBlanks.Last.Value;
 			UIButton levelButton = BuildButton( _manager, spriteName, UIxAnchor.LeftMargin, UIyAnchor.TopMargin, (float)levelColumnEnumerator.Current, (float)levelRowEnumerator.Current, 0 );
-			levelButton.setSize(levelButton.width * 1f, levelButton.height * 1f);
+			levelButton.setSize(levelButton.width * levelSelectScaler, levelButton.height * levelSelectScaler);
 			levelButton.SetBothOffsets(buttonTouchOffsets);
 			levelButton.centerize();
 			levelButton.autoRefreshPositionOnScaling = false;
@@ -591,11 +591,11 @@ public class LevelSelectMenu : MenuBase
 			if (details.type == LevelType.Normal) {
 				// Only Normal levels get a name label. The label is positioned against the button
 				// and then re-parented to the page.
-				text = _font.addTextInstance( details.name, 0, 0, scaleFactor * 1f * 1.5f, -2 );
+				text = _font.addTextInstance( details.name, 0, 0, scaleFactor * levelSelectScaler * 1.5f, -2 );
 				text.alignMode = UITextAlignMode.Center;
 				text.verticalAlignMode = UITextVerticalAlignMode.Middle;
 				text.parentUIObject = levelButton;
-				text.pixelsFromCenter(Mathf.RoundToInt(8 * scaleFactor), Mathf.RoundToInt(_textXOffset * scaleFactor), UIyAnchor.TopMargin, UIxAnchor.LeftMargin );
+				text.pixelsFromCenter(Mathf.RoundToInt(_textYOffset * scaleFactor), Mathf.RoundToInt(_textXOffset * scaleFactor), UIyAnchor.TopMargin, UIxAnchor.LeftMargin );
 				
 				text.parentUIObject = pageBlanks.Last.Value;
 
@@ -702,7 +702,7 @@ public class LevelSelectMenu : MenuBase
 		
 		// build the page title text  
 		
-		pageText = _font.addTextInstance(worlds[worldNumber].environments[0].Name, 0, 0, 1f * ScaleFactorToFit, 0, Color.white);
+		pageText = _font.addTextInstance(worlds[worldNumber].environments[0].Name, 0, 0, levelSelectScaler * ScaleFactorToFit, 0, Color.white);
 		this.pageText.positionFromTop(0.04f, 0f);
 		
 		
@@ -819,12 +819,12 @@ public class LevelSelectMenu : MenuBase
 		float scaleFactorToFit = ScaleFactorToFit;
 		// Sprite sizes and offsets are scaled by ScaleFactorToFit. Offsets are then divided by
 		// UI.scaleFactor, because pixelsFromCenter applies that factor again.
-		sprite.setSize(sprite.width * scaleFactorToFit * 1f * scaler, sprite.height * scaleFactorToFit * 1f * scaler);
+		sprite.setSize(sprite.width * scaleFactorToFit * levelSelectScaler * scaler, sprite.height * scaleFactorToFit * levelSelectScaler * scaler);
 
 		sprite.parentUIObject = parent;
 
 		//Scale the point only when placing it for programmer precision.
-		sprite.pixelsFromCenter(Mathf.RoundToInt(y * scaleFactorToFit * 1f)/UI.scaleFactor, Mathf.RoundToInt(x * scaleFactorToFit * 1f)/UI.scaleFactor);
+		sprite.pixelsFromCenter(Mathf.RoundToInt(y * scaleFactorToFit * levelSelectScaler)/UI.scaleFactor, Mathf.RoundToInt(x * scaleFactorToFit * levelSelectScaler)/UI.scaleFactor);
 
 		sprite.parentUIObject = pageParent;
 
@@ -946,7 +946,7 @@ public class LevelSelectMenu : MenuBase
 			destructables.AddLast(sprite);
 			
 		} else {
-			UITextInstance unknoText = _font.addTextInstance("?", 0, 0, 1f * ScaleFactorToFit, -4, Color.gray, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
+			UITextInstance unknoText = _font.addTextInstance("?", 0, 0, levelSelectScaler * ScaleFactorToFit, -4, Color.gray, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
 			unknoText.parentUIObject = point;
 			unknoText.positionFromCenter(_bottomOffset, 0, UIyAnchor.TopMargin, UIxAnchor.LeftMargin);
 			unknoText.alignMode = UITextAlignMode.Center;

@@ -122,7 +122,7 @@ public class SpaceHUD : PauseMenu {
 		// All HUD sizes are derived from how the container art's width compares to the screen
 		// width. For example, a 1024 px wide container on a 2048 px screen gives a ScaleFactor of
 		// 2.
-		PauseMenu.ScaleFactor = (float) Screen.width / UI.firstToolkit.frameForFilename("spaceHUD_Container.png").width;
+		PauseMenu.ScaleFactor = Screen.width / UI.firstToolkit.frameForFilename("spaceHUD_Container.png").width;
 		
     var largerSizeOffsets = new UIEdgeOffsets(Mathf.RoundToInt(20f * PauseMenu.ScaleFactor));
 		var smallerSizeOffsets = new UIEdgeOffsets(Mathf.RoundToInt(15f * PauseMenu.ScaleFactor));
