@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using RenteNor;
-using GamesAnalyticsSDK.Net;
+using GameAnalyticsSDK.Net;
 using System.Xml.Serialization;
 
 using API;

@@ -4,7 +4,7 @@ namespace API
 	internal static class Placeholder { }
 }
 
-namespace GamesAnalyticsSDK.Net
+namespace GameAnalyticsSDK.Net
 {
 	internal static class Placeholder { }
 }
