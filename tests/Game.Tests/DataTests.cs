@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 10 and 13: level data from Levels.xml and credits from Resources.</summary>
+/// <summary>Level data from Levels.xml and credits from Resources.</summary>
 public class DataTests : TestScene
 {
 	class Runner : MonoBehaviour { }

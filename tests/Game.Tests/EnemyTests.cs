@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 6 and 7: the land mines, and the other enemies and props, met in the example's platform level.</summary>
+/// <summary>The land mines, and the other enemies and props, met in the example's platform level.</summary>
 public class EnemyTests : TestScene
 {
 	PlatformPlayer player;

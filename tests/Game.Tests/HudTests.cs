@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 16 to 21: the level HUDs, the space and falling levels, the intro run, the pedestal slideshow and the vignette.</summary>
+/// <summary>The level HUDs, the space and falling levels, the intro run, the pedestal slideshow and the vignette.</summary>
 public class HudTests : TestScene
 {
 	int Count(string image) { return UI.Describe().Count(l => l.Contains(" " + image + " ")); }

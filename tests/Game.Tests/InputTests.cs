@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 1: the swipe detector's frame and threshold (PlatformerTests drive the controls).</summary>
+/// <summary>The swipe detector's frame and threshold (PlatformerTests drive the controls).</summary>
 public class InputTests : TestScene
 {
 	[Fact]

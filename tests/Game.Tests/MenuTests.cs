@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 14 and 15: the title screen and the menus, driven by taps and swipes as a player would.</summary>
+/// <summary>The title screen and the menus, driven by taps and swipes as a player would.</summary>
 public class MenuTests : TestScene
 {
 	static string Shown() { return string.Join("\n", UI.Describe()); }

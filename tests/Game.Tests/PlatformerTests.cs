@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 1 to 4: input, abilities, movement on the example course, and pegs.</summary>
+/// <summary>Input, abilities, movement on the example course, and pegs.</summary>
 public class PlatformerTests : TestScene
 {
 	PlatformPlayer player;

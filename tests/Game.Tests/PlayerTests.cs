@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 5, 8 and 9: health and damage, the player effects, and the AI collider snap.</summary>
+/// <summary>Health and damage, the player effects, and the AI collider snap.</summary>
 public class PlayerTests : TestScene
 {
 	PlatformPlayer Load(string level)

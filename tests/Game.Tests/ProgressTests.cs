@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-/// <summary>Job 11: progress saved to progress.xml and read back, and the rules it keeps.</summary>
+/// <summary>Progress saved to progress.xml and read back, and the rules it keeps.</summary>
 public class ProgressTests : TestScene
 {
 	GameProgress Progress { get { return GameProgress.instance; } }

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 12: items from PurchasableItems.xml bought with orbs through dialogs, gates, and real money through the billing stand-in.</summary>
+/// <summary>Items from PurchasableItems.xml bought with orbs through dialogs, gates, and real money through the billing stand-in.</summary>
 public class PurchaseTests : TestScene
 {
 	GameProgress Progress { get { return GameProgress.instance; } }
