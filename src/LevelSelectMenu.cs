@@ -721,7 +721,7 @@ public class LevelSelectMenu : MenuBase
 		                                         Mathf.RoundToInt(150 * scaleFactor), 
 		                                         Mathf.RoundToInt(
 		                                                          (Screen.width 
-		                                                 		- (((UISprite)pageButtons[0].button).width * pageButtons.Count
+		                                                 		- (pageButtons[0].button.width * pageButtons.Count
 		                                                    	 + pageButtonContainer.spacing * (pageButtons.Count-1)))
 		                                         / 2));
 		pageButtonContainer.endUpdates();
