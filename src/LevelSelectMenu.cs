@@ -702,7 +702,7 @@ public class LevelSelectMenu : MenuBase
 		
 		// build the page title text  
 		
-		pageText = _font.addTextInstance(worlds[worldNumber].environments[0].Name, 0, 0, levelSelectScaler * ScaleFactorToFit, 0, Color.white);
+		pageText = _font.addTextInstance(worlds[worldNumber].environments[0].Name, 0, 0, 1f * ScaleFactorToFit, 0, Color.white);
 		this.pageText.positionFromTop(0.04f, 0f);
 		
 		
@@ -946,7 +946,7 @@ public class LevelSelectMenu : MenuBase
 			destructables.AddLast(sprite);
 			
 		} else {
-			UITextInstance unknoText = _font.addTextInstance("?", 0, 0, levelSelectScaler * ScaleFactorToFit, -4, Color.gray, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
+			UITextInstance unknoText = _font.addTextInstance("?", 0, 0, 1f * ScaleFactorToFit, -4, Color.gray, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
 			unknoText.parentUIObject = point;
 			unknoText.positionFromCenter(_bottomOffset, 0, UIyAnchor.TopMargin, UIxAnchor.LeftMargin);
 			unknoText.alignMode = UITextAlignMode.Center;
